@@ -1,5 +1,4 @@
 using DG.Tweening;
-using IxviRen.Audio;
 using System.Linq;
 using UnityEngine;
 

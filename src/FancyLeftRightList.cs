@@ -49,12 +49,12 @@ public class FancyLeftRightList : MonoBehaviour
 
     public void SelectNext()
     {
-        SelectIndex(Index - 1);
+        SelectIndex(Index + 1);
     }
 
     public void SelectPrev()
     {
-        SelectIndex(Index + 1);
+        SelectIndex(Index - 1);
     }
 
     void Update()

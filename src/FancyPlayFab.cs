@@ -89,7 +89,7 @@ public static class FancyPlayFab
                 new StatisticUpdate()
                 {
                     StatisticName = "Score",
-                    Value = FancyQualitySettings.FancyQualitySettings.GetVariable<int>(FancyQualitySettings.FancyQualitySettings.Setting.LastScore)
+                    Value = FancyQualitySettings.GetVariable<int>(FancyQualitySettings.Setting.LastScore)
                 }
             }
         },

@@ -1,8 +1,5 @@
 using DG.Tweening;
 using IxviRen;
-using IxviRen.Audio;
-using IxviRen.Extensions;
-using IxviRen.FancyQualitySettings;
 using IxviRen.UI;
 using InControl;
 using System;
@@ -155,6 +152,7 @@ public class GameManager : Singleton<GameManager>
         int totalScore = FancyQualitySettings.GetVariable<int>(FancyQualitySettings.Setting.TotalScore);
         totalScore += Singleton<MonsterManager>.Instance.Score;
         FancyQualitySettings.SetVariable(FancyQualitySettings.Setting.TotalScore, totalScore);
+        FancyQualitySettings.SetVariable(FancyQualitySettings.Setting.LastScore, Singleton<MonsterManager>.Instance.Score);
 
         Singleton<AudioPlayer>.Instance.PlayMusicTrack(AudioPlayer.MusicTrack.None);
 

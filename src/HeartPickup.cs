@@ -1,5 +1,4 @@
 using DG.Tweening;
-using IxviRen.Audio;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -37,7 +36,7 @@ public class HeartPickup : MonoBehaviour
         if (player)
         {
             Singleton<AudioPlayer>.Instance.Play(SFX, transform.position);
-            player.Heal(1);
+            player.Heal(1, null);
             Object.Destroy(gameObject);
         }
     }

@@ -1,4 +1,3 @@
-using IxviRen.Extensions;
 using System.Linq;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using IxviRen.Audio;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -118,9 +118,7 @@ public class LaserWeapon : WeaponBase
 
     void Update()
     {
-        // Time.time is compared against zero, so a charge started at exactly time zero never
-        // fires.
-        if(startTime > 0f && Time.time > startTime + ChargeLength)
+        if(startTime >= 0f && Time.time > startTime + ChargeLength)
         {
             Singleton<AudioPlayer>.Instance.Play(FireSFX, transform.position + Owner.Aim.v3());
 
