@@ -14,9 +14,7 @@ namespace PlayFab
 
     public enum PlayFabErrorCode
     {
-        Success = 0,
         InvalidParams = 1000,
-        AccountNotFound = 1001,
         NameNotAvailable = 1009,
         NotAuthenticated = 1074,
     }
@@ -58,7 +56,7 @@ namespace PlayFab
 
         static bool Fail(Action<PlayFabError> error, PlayFabErrorCode code, string message)
         {
-            error?.Invoke(new PlayFabError { Error = code, ErrorMessage = message });
+            error(new PlayFabError { Error = code, ErrorMessage = message });
             return false;
         }
 
@@ -67,32 +65,20 @@ namespace PlayFab
 
         public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            if (string.IsNullOrEmpty(request?.CustomId))
-            {
-                Fail(errorCallback, PlayFabErrorCode.InvalidParams, "CustomId is required");
-                return;
-            }
-            bool created = false;
             if (!accounts.TryGetValue(request.CustomId, out Account account))
             {
-                if (request.CreateAccount != true)
-                {
-                    Fail(errorCallback, PlayFabErrorCode.AccountNotFound, "User not found");
-                    return;
-                }
                 account = new Account { PlayFabId = (0x1000 + accounts.Count).ToString("X8") };
                 accounts[request.CustomId] = account;
-                created = true;
             }
             current = account;
-            resultCallback?.Invoke(new LoginResult { PlayFabId = account.PlayFabId, NewlyCreated = created });
+            resultCallback(new LoginResult { PlayFabId = account.PlayFabId });
         }
 
         public static void UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request, Action<UpdateUserTitleDisplayNameResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
             if (!Authenticated(errorCallback))
                 return;
-            string name = request?.DisplayName;
+            string name = request.DisplayName;
             if (name == null || name.Length < 3 || name.Length > 25)
             {
                 Fail(errorCallback, PlayFabErrorCode.InvalidParams, "Display name must be between 3 and 25 characters");
@@ -104,21 +90,16 @@ namespace PlayFab
                 return;
             }
             current.DisplayName = name;
-            resultCallback?.Invoke(new UpdateUserTitleDisplayNameResult { DisplayName = name });
+            resultCallback(new UpdateUserTitleDisplayNameResult { DisplayName = name });
         }
 
         public static void UpdatePlayerStatistics(UpdatePlayerStatisticsRequest request, Action<UpdatePlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
             if (!Authenticated(errorCallback))
                 return;
-            if (request?.Statistics == null || request.Statistics.Any(s => string.IsNullOrEmpty(s?.StatisticName)))
-            {
-                Fail(errorCallback, PlayFabErrorCode.InvalidParams, "Statistics need names");
-                return;
-            }
             foreach (StatisticUpdate s in request.Statistics)
                 current.Stats[s.StatisticName] = (s.Value, ++order);
-            resultCallback?.Invoke(new UpdatePlayerStatisticsResult());
+            resultCallback(new UpdatePlayerStatisticsResult());
         }
 
         /// <summary>The full board for a statistic: highest first, ties by who set the value first.</summary>
@@ -137,36 +118,23 @@ namespace PlayFab
         static PlayerLeaderboardEntry Entry(Account a, int value) =>
             new PlayerLeaderboardEntry { DisplayName = a.DisplayName, PlayFabId = a.PlayFabId, StatValue = value };
 
-        /// <summary>Checks a leaderboard request: logged in, a statistic name, 0 to 100 results (10 by default).</summary>
-        static bool Check(string statistic, int? max, Action<PlayFabError> error, out int count)
-        {
-            count = max ?? 10;
-            return Authenticated(error) && (!string.IsNullOrEmpty(statistic) && count >= 0 && count <= 100
-                || Fail(error, PlayFabErrorCode.InvalidParams, "A StatisticName and a MaxResultsCount of 0 to 100 are required"));
-        }
-
         public static void GetLeaderboard(GetLeaderboardRequest request, Action<GetLeaderboardResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            if (!Check(request?.StatisticName, request?.MaxResultsCount, errorCallback, out int count))
+            if (!Authenticated(errorCallback))
                 return;
-            var board = Board(request.StatisticName).Skip(Math.Max(0, request.StartPosition)).Take(count).ToList();
-            resultCallback?.Invoke(new GetLeaderboardResult { Leaderboard = board });
+            var board = Board(request.StatisticName).Take(request.MaxResultsCount.Value).ToList();
+            resultCallback(new GetLeaderboardResult { Leaderboard = board });
         }
 
         public static void GetLeaderboardAroundPlayer(GetLeaderboardAroundPlayerRequest request, Action<GetLeaderboardAroundPlayerResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            if (!Check(request?.StatisticName, request?.MaxResultsCount, errorCallback, out int count))
+            if (!Authenticated(errorCallback))
                 return;
-            Account player = string.IsNullOrEmpty(request.PlayFabId) ? current : accounts.Values.FirstOrDefault(a => a.PlayFabId == request.PlayFabId);
-            if (player == null)
-            {
-                Fail(errorCallback, PlayFabErrorCode.AccountNotFound, "User not found");
-                return;
-            }
-            var board = Board(request.StatisticName, player);
-            int index = board.FindIndex(e => e.PlayFabId == player.PlayFabId);
+            int count = request.MaxResultsCount.Value;
+            var board = Board(request.StatisticName, current);
+            int index = board.FindIndex(e => e.PlayFabId == current.PlayFabId);
             int start = Math.Max(0, Math.Min(index - (count - 1) / 2, board.Count - count));
-            resultCallback?.Invoke(new GetLeaderboardAroundPlayerResult { Leaderboard = board.Skip(start).Take(count).ToList() });
+            resultCallback(new GetLeaderboardAroundPlayerResult { Leaderboard = board.Skip(start).Take(count).ToList() });
         }
     }
 }
@@ -181,15 +149,15 @@ namespace PlayFab.ClientModels
     }
 
     public class LoginWithCustomIDRequest { public string CustomId; public bool? CreateAccount; }
-    public class LoginResult : PlayFabResultCommon { public string PlayFabId; public bool NewlyCreated; }
+    public class LoginResult : PlayFabResultCommon { public string PlayFabId; }
     public class UpdateUserTitleDisplayNameRequest { public string DisplayName; }
     public class UpdateUserTitleDisplayNameResult : PlayFabResultCommon { public string DisplayName; }
     public class StatisticUpdate { public string StatisticName; public int Value; }
     public class UpdatePlayerStatisticsRequest { public List<StatisticUpdate> Statistics; }
     public class UpdatePlayerStatisticsResult : PlayFabResultCommon { }
-    public class GetLeaderboardRequest { public string StatisticName; public int? MaxResultsCount; public int StartPosition; }
+    public class GetLeaderboardRequest { public string StatisticName; public int? MaxResultsCount; }
     public class GetLeaderboardResult : PlayFabResultCommon { public List<PlayerLeaderboardEntry> Leaderboard; }
-    public class GetLeaderboardAroundPlayerRequest { public string StatisticName; public int? MaxResultsCount; public string PlayFabId; }
+    public class GetLeaderboardAroundPlayerRequest { public string StatisticName; public int? MaxResultsCount; }
     public class GetLeaderboardAroundPlayerResult : PlayFabResultCommon { public List<PlayerLeaderboardEntry> Leaderboard; }
     public class PlayerLeaderboardEntry { public string DisplayName; public string PlayFabId; public int Position; public int StatValue; }
 }
