@@ -64,7 +64,7 @@ public class ColourPaletteSprite : MonoBehaviour
             GeneratePalette();
             return;
         }
-            if (Mathf.Abs(H - SecondaryOffset - OceanH) < 0.1)
+            if (Mathf.Abs(FixRange(H - SecondaryOffset) - OceanH) < 0.1)
         {
             GeneratePalette();
             return;

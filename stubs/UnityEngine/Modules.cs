@@ -188,6 +188,10 @@ namespace UnityEngine
         public Color startColor = Color.white, endColor = Color.white;
     }
 
+    public class ParticleSystemRenderer : Renderer { }
+
+    /// <summary>Comes with its renderer, as Unity adds one.</summary>
+    [RequireComponent(typeof(ParticleSystemRenderer))]
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
