@@ -24,12 +24,6 @@ public class PaletteTests : SceneTest
 
     static Color Slot(P.ColourType slot, float alpha) => P.Colours[slot].SetAlpha(alpha);
 
-    static float Hue(Color c)
-    {
-        Color.RGBToHSV(c, out var h, out _, out _);
-        return h;
-    }
-
     [Fact]
     public void SetPaletteTintsEachTargetKeepingItsAlpha()
     {
@@ -64,7 +58,10 @@ public class PaletteTests : SceneTest
             Assert.NotEqual(h, P.ColourHValue);
             Assert.Equal(Color.HSVToRGB(P.ColourHValue, 1f, 0.3f), P.Colours[P.ColourType.Primary]);
             foreach (var side in new[] { P.ColourType.Secondary, P.ColourType.Tertiary })
-                Assert.True(Math.Abs(Hue(P.Colours[side]) - 0.67f) >= 0.1f);
+            {
+                Color.RGBToHSV(P.Colours[side], out var hue, out _, out _);
+                Assert.True(Math.Abs(hue - 0.67f) >= 0.1f);
+            }
         }
     }
 
