@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Headless;
+using IxviRen;
+using UnityEngine;
+
+/// <summary>An entity whose CanDamage and OnHeal the tests can see.</summary>
+public class Probe : CombatEntity
+{
+    public bool Hurtable = true;
+    public int Healed;
+    public override bool CanDamage() => Hurtable;
+    protected override void OnHeal(int amount) => Healed += amount;
+}
+
+public abstract class CombatTest : SceneTest
+{
+    protected TwinstickPlayer P => Scene.Player;
+    protected static List<ClearableProjectile> Shots => (List<ClearableProjectile>)typeof(ClearableProjectile)
+        .GetField("AllProjectiles", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+    /// <summary>Starts a round with no monsters and runs a second, past the first weapon cooldowns.</summary>
+    protected void Play(WeaponBase weapon = null)
+    {
+        Scene.Monsters.MaxMonsters = 0;
+        Host.Step();
+        Scene.Game.StartGame();
+        if (weapon) P.SetWeapon(weapon);
+        Host.Run(1f);
+    }
+
+    protected static Probe Foe(float x, float y, CombatEntity.CombatTeam team = CombatEntity.CombatTeam.Enemy)
+    {
+        var e = new GameObject("Foe").AddComponent<Probe>();
+        e.gameObject.layer = LayerMask.NameToLayer("Enemy");
+        e.Team = team;
+        e.CurrentHP = e.MaxHP;
+        e.gameObject.AddComponent<Rigidbody2D>();
+        e.gameObject.AddComponent<CircleCollider2D>();
+        e.transform.position = new Vector3(x, y);
+        return e;
+    }
+}
