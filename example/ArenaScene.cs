@@ -144,7 +144,7 @@ public class ArenaScene
         var boomerangProjectile = Projectile<CombatDamageDealer>("BoomerangProjectile", CombatEntity.CombatTeam.Player, 10f, 0f, 10);
         boomerangProjectile.DestroyOnHitEntity = false;
         boomerangProjectile.DestroyOnHitAnything = false;
-        boomerangProjectile.gameObject.AddComponent<Spin>().Speed = 720f;
+        Add<Spin>("Sprite", boomerangProjectile.transform).Speed = 720f;
         Boomerang = Add<Boomerang>("Boomerang", prefabs);
         Boomerang.DisplayName = "Boomerang";
         Boomerang.Icon = Art("BoomerangIcon");
