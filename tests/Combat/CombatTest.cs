@@ -4,7 +4,6 @@ using Headless;
 using IxviRen;
 using UnityEngine;
 
-/// <summary>An entity whose CanDamage and OnHeal the tests can see.</summary>
 public class Probe : CombatEntity
 {
     public bool Hurtable = true;
@@ -19,11 +18,12 @@ public abstract class CombatTest : SceneTest
     protected static List<ClearableProjectile> Shots => (List<ClearableProjectile>)typeof(ClearableProjectile)
         .GetField("AllProjectiles", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
-    /// <summary>Starts a round with no monsters and runs a second, past the first weapon cooldowns.</summary>
+    /// <summary>A round with no monsters and a controller, a second in.</summary>
     protected void Play(WeaponBase weapon = null)
     {
         Scene.Monsters.MaxMonsters = 0;
         Host.Step();
+        SimInput.ConnectController(InControl.InputDeviceStyle.XboxOne);
         Scene.Game.StartGame();
         if (weapon) P.SetWeapon(weapon);
         Host.Run(1f);

@@ -1,4 +1,4 @@
-using Headless;
+using static Headless.Host;
 using UnityEngine;
 using Xunit;
 using static CombatEntity.CombatTeam;
@@ -6,39 +6,39 @@ using static CombatEntity.CombatTeam;
 public class CombatTests : CombatTest
 {
     [Fact]
-    public void DealerHurtsAnotherTeamCallsBackSpawnsOnHitAndGoes()
+    public void DealerHurtsAndGoes()
     {
         Play();
         var foe = Foe(3, 0); int hits = 0;
         var d = CombatDamageDealer.Spawn(Scene.PlayerBullet, P);
         d.SpawnOnHit = Scene.Heart.gameObject;
         d.HitEntity.AddListener((_, e) => hits++);
-        d.transform.position = new Vector3(2, 0); d.transform.up = Vector3.right; Host.Run(0.1f);
+        d.transform.position = new Vector3(2, 0); d.transform.up = Vector3.right; Run(0.1f);
         Assert.Equal((90, 1, 1), (foe.CurrentHP, hits, HeartPickup.AllHeartPickups.Count));
         Assert.False(d);
         Assert.Equal(Enemy, CombatDamageDealer.Spawn(Scene.PlayerBullet, foe).Team);
     }
 
     [Fact]
-    public void DealerSkipsTriggersOwnerAlliesAndUnhurtableEachDestroyRuleDecidesOwnerlessKeepsTeam()
+    public void DealerSkipsAndDestroyRules()
     {
         Play();
         var ally = Foe(2, 0, Player); var ghost = Foe(3, 0); var tough = Foe(4, 0); var a = Foe(5, 0); var b = Foe(6, 0);
         ghost.GetComponent<Collider2D>().isTrigger = true; tough.Hurtable = false;
         var d = CombatDamageDealer.Spawn(Scene.PlayerBullet, P);
-        d.DestroyOnHitEntity = false; d.transform.up = Vector3.right; Host.Run(0.8f);
+        d.DestroyOnHitEntity = false; d.transform.up = Vector3.right; Run(0.8f);
         Assert.Equal(new[] { 5, 100, 100, 100, 90, 90 }, new[] { P.CurrentHP, ally.CurrentHP, ghost.CurrentHP, tough.CurrentHP, a.CurrentHP, b.CurrentHP });
         Assert.False(d);
         d = CombatDamageDealer.Spawn(Scene.PlayerBullet, P); int any = 0;
-        d.DestroyOnHitAnything = false; d.HitAnything.AddListener((_, c) => any++); Host.Run(0.8f);
+        d.DestroyOnHitAnything = false; d.HitAnything.AddListener((_, c) => any++); Run(0.8f);
         Assert.True(d); Assert.Equal(1, any);
         d = CombatDamageDealer.Spawn(Scene.EnemyBullet, null);
-        d.transform.position = new Vector3(0, -2); var c = Foe(0, -1); Host.Run(0.4f);
+        d.transform.position = new Vector3(0, -2); var c = Foe(0, -1); Run(0.4f);
         Assert.Equal((4, 100), (P.CurrentHP, c.CurrentHP));
     }
 
     [Fact]
-    public void DamageCallsBackAndSoundsThenKillsOnceSpawningOnDeath()
+    public void DamageThenDiesOnce()
     {
         var e = Foe(3, 0); int hurt = 0, died = 0;
         e.HitSFX = P.HitSFX; e.SpawnOnDeath = Scene.Heart.gameObject;
@@ -48,12 +48,12 @@ public class CombatTests : CombatTest
         Assert.Same(P.HitSFX, Object.FindObjectOfType<AudioSource>().clip);
         e.Damage(60, P); e.Damage(10, P);
         Assert.Equal((-20, 2, 1, 1), (e.CurrentHP, hurt, died, HeartPickup.AllHeartPickups.Count));
-        Host.Step();
+        Step();
         Assert.False(e);
     }
 
     [Fact]
-    public void DamageSkipsAlliesAndUnhurtableHealCapsKillSkipsEveryRule()
+    public void DamageRulesHealAndKill()
     {
         var e = Foe(3, 0); int died = 0, healed = 0;
         e.SpawnOnDeath = Scene.Heart.gameObject;
@@ -68,10 +68,10 @@ public class CombatTests : CombatTest
     }
 
     [Fact]
-    public void HeartHealsATouchingPlayerByOneAndGoes()
+    public void HeartHealsPlayer()
     {
         Play(); P.CurrentHP = 3;
-        var h = Object.Instantiate(Scene.Heart, Vector3.zero, Quaternion.identity); Host.Step();
+        var h = Object.Instantiate(Scene.Heart, Vector3.zero, Quaternion.identity); Step();
         Assert.Equal(4, P.CurrentHP);
         Assert.False(h);
     }

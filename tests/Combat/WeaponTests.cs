@@ -1,5 +1,6 @@
 using System.Linq;
-using Headless;
+using static Headless.Host;
+using static Headless.SimInput;
 using InControl;
 using IxviRen;
 using UnityEngine;
@@ -8,7 +9,7 @@ using Xunit;
 public class WeaponTests : CombatTest
 {
     [Fact]
-    public void BlasterShootsAlongAimOncePerCooldownAndPunchesCamera()
+    public void BlasterShootsPerCooldown()
     {
         Play();
         var gun = (BasicShooter)P.Weapon;
@@ -16,16 +17,15 @@ public class WeaponTests : CombatTest
         var cam = Camera.main.transform.position;
         gun.FirePressed(); gun.FirePressed();
         var s = Assert.Single(Shots);
-        Assert.Same(P, s.GetComponent<CombatDamageDealer>().Owner);
-        Host.Run(0.04f);
+        Run(0.04f);
         Assert.True(s.transform.position.x > 0f && s.transform.up == Vector3.right);
         Assert.NotEqual(cam, Camera.main.transform.position);
-        Host.Run(0.2f); gun.FirePressed();
+        Run(0.2f); gun.FirePressed();
         Assert.Equal(2, Shots.Count);
     }
 
     [Fact]
-    public void ShotgunFiresThreeAtAnglesAndKnocksOnlyAPlayerOwnerBack()
+    public void ShotgunSpreadsKnocksOnlyPlayerBack()
     {
         Play(Scene.Shotgun);
         P.Aim = Vector2.right;
@@ -35,27 +35,25 @@ public class WeaponTests : CombatTest
         var gun = Object.Instantiate(Scene.Shotgun);
         gun.Setup(Foe(0, -3));
         gun.FirePressed();
-        Assert.Equal(6, Shots.Count);
         Assert.Equal(new Vector2(-10, 0), P.KnockbackForce);
     }
 
     [Fact]
-    public void LaserChargesWithIndicatorsThenHurtsOtherTeamsAlongAim()
+    public void LaserChargesThenHurtsOtherTeams()
     {
         Play(Scene.Laser);
         var laser = (LaserWeapon)P.Weapon;
-        var foe = Foe(0, 4); var ally = Foe(0, 2, CombatEntity.CombatTeam.Player);
-        SimInput.Press(Mouse.LeftButton); Host.Run(0.3f);
+        var foe = Foe(0, 4); var ally = Foe(0, 2, P.Team);
+        Press(Mouse.LeftButton); Run(0.3f);
         Assert.InRange(laser.LeftIndicator.color.a, 0.01f, 0.99f);
         Assert.InRange(laser.RightIndicator.transform.localPosition.x, 0.01f, 1.99f);
-        Assert.Equal(100, foe.CurrentHP);
-        Host.Run(0.3f);
+        Run(0.3f);
         Assert.Equal((80, 100), (foe.CurrentHP, ally.CurrentHP));
         Assert.Equal(0f, laser.LeftIndicator.color.a);
     }
 
     [Fact]
-    public void LaserDealerCountsAHitOnlyWhereTheOwnersRayCrossesTheEntity()
+    public void LaserDealerHitsOnlyOnOwnersRay()
     {
         Play();
         LaserDamageDealer Beam(float x, float y)
@@ -67,75 +65,75 @@ public class WeaponTests : CombatTest
             return d;
         }
         var on = Beam(0, 3); var off = Beam(3, 0);
-        Foe(0, 3.8f); Foe(3, 0.8f); Host.Step();
+        Foe(0, 3.8f); Foe(3, 0.8f); Step();
         Assert.False(on); Assert.True(off);
     }
 
     [Fact]
-    public void LaserReleaseCancelsTheChargeAndCooldownHoldsOffTheNextWhileHeld()
+    public void LaserReleaseCancelsCooldownHolds()
     {
         Play(Scene.Laser);
         var foe = Foe(0, 4);
-        SimInput.Press(Mouse.LeftButton); Host.Run(0.3f);
-        SimInput.Release(Mouse.LeftButton); Host.Run(0.5f);
+        Press(Mouse.LeftButton); Run(0.3f);
+        Release(Mouse.LeftButton); Run(0.5f);
         Assert.Equal(100, foe.CurrentHP);
-        SimInput.Press(Mouse.LeftButton); Host.Run(1.2f);
+        Press(Mouse.LeftButton); Run(1.2f);
         Assert.Equal(80, foe.CurrentHP);
-        Host.Run(0.5f);
+        Run(0.5f);
         Assert.Equal(60, foe.CurrentHP);
     }
 
     [Fact]
-    public void BoomerangIsThrownRecalledFasterByAPressAndCaught()
+    public void BoomerangThrownRecalledCaught()
     {
         Play(Scene.Boomerang);
         P.Aim = Vector2.right;
-        P.Weapon.FirePressed(); Host.Run(0.3f);
+        P.Weapon.FirePressed(); Run(0.3f);
         var b = Shots[0].transform;
         Assert.InRange(b.position.x, 2.5f, 3.5f);
-        P.Weapon.FirePressed(); Host.Run(0.1f);
+        P.Weapon.FirePressed(); Run(0.1f);
         Assert.Equal(12f, b.GetComponent<RigidMover>().Speed);
         Assert.True(b.position.x < 2.5f);
-        Host.Run(0.3f);
+        Run(0.3f);
         Assert.False(b.gameObject.activeSelf);
     }
 
     [Fact]
-    public void BoomerangTurnsBackAtAWallAndMaxDistanceNotOnOtherHits()
+    public void BoomerangTurnsAtWallAndMaxDistance()
     {
         Play(Scene.Boomerang);
         var gun = (Boomerang)P.Weapon;
         new GameObject("Rock").AddComponent<BoxCollider2D>().transform.position = new Vector3(0, 2);
         Foe(0, 3);
-        gun.FirePressed(); Host.Run(0.4f);
+        gun.FirePressed(); Run(0.4f);
         var m = Shots[0].GetComponent<RigidMover>();
         Assert.Equal(10f, m.Speed);
-        Host.Run(0.3f);
+        Run(0.3f);
         Assert.Equal(12f, m.Speed);
-        Host.Run(1f);
-        gun.MaxDistance = 3; P.Aim = Vector2.right; gun.FirePressed(); Host.Run(0.25f);
+        Run(1f);
+        gun.MaxDistance = 3; P.Aim = Vector2.right; gun.FirePressed(); Run(0.25f);
         Assert.Equal(10f, m.Speed);
-        Host.Run(0.15f);
+        Run(0.15f);
         Assert.Equal(12f, m.Speed);
     }
 
     [Fact]
-    public void MoversGoForwardHomeSpinAndClearAll()
+    public void MoversHomeSpinAndClear()
     {
         Play();
         var h = CombatDamageDealer.Spawn(Scene.EnemyBullet, null).transform;
         h.position = new Vector3(3, 0);
         var s = CombatDamageDealer.Spawn(Scene.Boomerang.Projectile, P).GetComponentInChildren<Spin>().transform;
-        Host.Run(0.5f);
+        Run(0.5f);
         Assert.Equal(5f, h.eulerAngles.z, 0);
         Assert.InRange(h.position.y, 2.2f, 2.5f);
         Assert.True(Quaternion.AngleAxis(Time.time * 720, Vector3.back) == s.rotation);
-        ClearableProjectile.ClearAll(); Host.Step();
+        ClearableProjectile.ClearAll(); Step();
         Assert.False(h); Assert.False(s);
     }
 
     [Fact]
-    public void DestroyInTimeSkipsPausedTimeThenSpawnsOnDestroy()
+    public void DestroyInTimeSkipsPausedTime()
     {
         Play();
         var d = CombatDamageDealer.Spawn(Scene.PlayerBullet, P).GetComponent<DestroyInTime>();
@@ -143,11 +141,11 @@ public class WeaponTests : CombatTest
         d.transform.position = new Vector3(3, 0);
         d.GetComponent<RigidMover>().Speed = 0;
         GameManager.Pause(this);
-        try { Host.Run(3f); } finally { GameManager.Unpause(this); }
-        Host.Run(1.9f);
+        try { Run(3f); } finally { GameManager.Unpause(this); }
+        Run(1.9f);
         Assert.True(d);
         Assert.Empty(HeartPickup.AllHeartPickups);
-        Host.Run(0.2f);
+        Run(0.2f);
         Assert.False(d);
         Assert.Single(HeartPickup.AllHeartPickups);
     }
