@@ -175,6 +175,7 @@ public class ArenaScene
         Player.MaxHP = 5;
         Player.Speed = 5f;
         Player.DashAllowed = true;
+        Player.DashSpeed = 10f;
         Player.PhysicsBody = Player.gameObject.AddComponent<Rigidbody2D>();
         Player.gameObject.AddComponent<CircleCollider2D>();
         Player.WeaponParent = Obj("WeaponParent", Player.transform).transform;
