@@ -3,7 +3,7 @@ using Headless;
 using UnityEngine;
 using Xunit;
 
-public class MonsterTests : SceneTest
+public abstract class MonsterTest : SceneTest
 {
     /// <summary>The manager's first wave, with only this template to pick; then the round starts.</summary>
     protected T Spawn<T>(T template, float x, float y, int count = 1) where T : Monster
@@ -23,7 +23,7 @@ public class MonsterTests : SceneTest
         Assert.True(Vector2.Distance(expected, actual) < 0.01f, $"expected {expected}, got {actual}");
 
     /// <summary>The bullets still on the monster, fired this frame, point along these directions.</summary>
-    static void Shots(Monster m, params Vector2[] dirs)
+    protected static void Shots(Monster m, params Vector2[] dirs)
     {
         var ups = Physics2D.CircleCastAll(m.transform.position, 0f, Vector2.up, 0f)
             .Select(h => h.collider.GetComponent<HomingBullet>()).Where(b => b != null).Select(b => (Vector2)b.transform.up).ToList();
@@ -31,8 +31,11 @@ public class MonsterTests : SceneTest
         foreach (var d in dirs) Assert.Contains(ups, u => Vector2.Distance(u, d.normalized) < 0.01f);
     }
 
-    static Vector2[] Around(int n) => Enumerable.Range(0, n).Select(k => (Vector2)(Quaternion.Euler(0, 0, k * 360f / n) * Vector3.right)).ToArray();
+    protected static Vector2[] Around(int n) => Enumerable.Range(0, n).Select(k => (Vector2)(Quaternion.Euler(0, 0, k * 360f / n) * Vector3.right)).ToArray();
+}
 
+public class MonsterTests : MonsterTest
+{
     [Fact]
     public void ShooterRunsItsActionsInTurnOnTheSharedTick()
     {
