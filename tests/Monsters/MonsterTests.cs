@@ -41,13 +41,13 @@ public class MonsterTests : MonsterTest
     {
         var m = Spawn(Scene.Shooter, 6, 0);
         var p = Scene.Player.transform;
-        Host.Step(1f);
-        Host.Step(1f);
+        Host.Step(1f); // each 1 s frame is one tick; tick 1 finds it growing
+        Host.Step(1f); // tick 2 runs Actions[2], Wander
         Assert.Equal(1.5f, V(m).magnitude, 3);
         Host.Step(1f);
         Near(Vector2.zero, V(m));
         Shots(m, Around(4));
-        Host.Run(0.1f);
+        Host.Run(0.1f); // the bullets leave
         Host.Step(1f);
         Shots(m);
         Host.Step(1f);
