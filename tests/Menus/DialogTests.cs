@@ -1,0 +1,72 @@
+using Headless;
+using InControl;
+using TMPro;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using UnityEngine.Video;
+using Xunit;
+
+public class DialogTests : SceneTest
+{
+    [Fact]
+    public void ChoiceIsAnsweredByKeysAndInformationByItsButton()
+    {
+        var d = Scene.Dialogue; int yes = 0, no = 0, closed = 0; Host.Step();
+        d.ShowChoice("Retry?", "Yes", () => yes++, "No", () => no++, "Lost", Scene.Blaster.Icon, new VideoClip(64, 64));
+        Host.Step();
+        Assert.True(d.IsShowing && d.ConfirmButton.gameObject.activeSelf && !d.OkButton.gameObject.activeSelf);
+        Assert.Equal(("Retry?", "Yes", "No"), (d.HeaderText.text, d.ConfirmText.text, d.CancelText.text));
+        var c = d.ContentsParent;
+        Assert.Equal(3, c.childCount);
+        Assert.Equal("Lost", c.GetChild(0).GetComponent<TMP_Text>().text);
+        Assert.Same(Scene.Blaster.Icon, c.GetChild(1).GetComponent<Image>().sprite);
+        Assert.True(c.GetChild(2).GetComponent<FancyUIVideoPlayer>().gameObject.activeSelf);
+        Host.Run(0.3f);
+        SimInput.Press(Key.Escape); Host.Step(); SimInput.Release(Key.Escape);
+        Assert.Equal((0, 1), (yes, no));
+        Host.Run(0.32f);
+        Assert.False(d.IsShowing);
+
+        var info = new ModalDataObject { Header = "Hi", Content = new ModalDialogue.Content[] { "x" }, OnDialogueClose = new UnityEvent() };
+        info.OnDialogueClose.AddListener(() => closed++);
+        info.Show();
+        Host.Step();
+        Assert.Equal(("Hi", "Ok", 1), (d.HeaderText.text, d.OkText.text, c.childCount));
+        Host.Run(0.3f);
+        Host.Pointer(d.OkButton.gameObject, true);
+        Assert.Equal(1, closed);
+    }
+
+    [Fact]
+    public void DialogsShowInTurnAndTakeOnlyTheirShownButtonsOnceGrown()
+    {
+        var d = Scene.Dialogue; int ok = 0, yes = 0, no = 0; Host.Step();
+        d.ShowInformational("A", "Ok", () => ok++);
+        d.ShowChoice("B", "Yes", () => yes++, "No", () => no++);
+        Host.Step();
+        SimInput.Press(Key.Return); Host.Step(); SimInput.Release(Key.Return);
+        Host.Run(0.3f);
+        SimInput.Press(Key.Escape); Host.Step(); SimInput.Release(Key.Escape);
+        Assert.Equal((0, 0, "A"), (ok, no, d.HeaderText.text));
+        SimInput.Press(Key.Return); Host.Step(); SimInput.Release(Key.Return);
+        Assert.Equal((1, "A"), (ok, d.HeaderText.text));
+        Host.Run(0.32f);
+        Assert.Equal(("B", 0), (d.HeaderText.text, d.ContentsParent.childCount));
+        Host.Run(0.3f);
+        SimInput.Press(Key.Return); Host.Step();
+        Assert.Equal((1, 1, 0), (ok, yes, no));
+    }
+
+    [Fact]
+    public void VideoIsSizedToFitAndPlays()
+    {
+        var d = Scene.Dialogue; Host.Step();
+        d.ShowInformational("", "Ok", () => { }, new VideoClip(600, 400));
+        Host.Run(0.06f);
+        var video = d.ContentsParent.GetChild(0);
+        var size = video.GetComponent<LayoutElement>();
+        Assert.Equal((150f, 100f), (size.preferredWidth, size.preferredHeight));
+        Assert.True(video.GetComponent<VideoPlayer>().isPlaying);
+        Assert.Same(video.GetComponent<VideoPlayer>().texture, video.GetComponent<RawImage>().texture);
+    }
+}
