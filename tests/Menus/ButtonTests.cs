@@ -82,9 +82,9 @@ public class ButtonTests : SceneTest
         Host.Run(0.1f); Tap(Key.UpArrow);
         Assert.Same(Scene.PlayButton.gameObject, Selected);
         SimInput.ConnectController(InputDeviceStyle.XboxOne);
-        SimInput.SetControl(InputControlType.Action2, 1f); Host.Step(); SimInput.SetControl(InputControlType.Action2, 0f);
+        SimInput.SetControl(InputControlType.Action2, 1f); Host.Step(); SimInput.ReleaseAll();
         Assert.Equal(1, quits);
-        Host.Pointer(quit.gameObject, false);
+        Host.Run(0.1f); Host.Pointer(quit.gameObject, false);
         SimInput.SetControl(InputControlType.Action1, 1f); SimInput.SetControl(InputControlType.Action2, 1f); Host.Step();
         Assert.Equal(1, quits);
         SimInput.ReleaseAll(); Host.Run(0.1f); Tap(Key.Return);

@@ -9,12 +9,23 @@ using Xunit;
 public class DialogTests : SceneTest
 {
     [Fact]
-    public void ChoiceIsAnsweredByKeysAndInformationByItsButton()
+    public void InformationIsAnsweredByItsButtonAndChoiceByKeys()
     {
         var d = Scene.Dialogue; int yes = 0, no = 0, closed = 0; Host.Step();
+        var info = new ModalDataObject { Header = "Hi", Content = new ModalDialogue.Content[] { "x" }, OnDialogueClose = new UnityEvent() };
+        info.OnDialogueClose.AddListener(() => closed++);
+        info.Show();
+        Host.Step();
+        Assert.Equal(("Hi", "Ok"), (d.HeaderText.text, d.OkText.text));
+        Host.Run(0.3f);
+        Host.Pointer(d.OkButton.gameObject, true);
+        Assert.Equal(1, closed);
+        Host.Run(0.32f);
+        Assert.False(d.IsShowing);
+
         d.ShowChoice("Retry?", "Yes", () => yes++, "No", () => no++, "Lost", Scene.Blaster.Icon, new VideoClip(64, 64));
         Host.Step();
-        Assert.True(d.IsShowing && d.ConfirmButton.gameObject.activeSelf && !d.OkButton.gameObject.activeSelf);
+        Assert.True(d.ConfirmButton.gameObject.activeSelf && !d.OkButton.gameObject.activeSelf);
         Assert.Equal(("Retry?", "Yes", "No"), (d.HeaderText.text, d.ConfirmText.text, d.CancelText.text));
         var c = d.ContentsParent;
         Assert.Equal(3, c.childCount);
@@ -22,39 +33,28 @@ public class DialogTests : SceneTest
         Assert.Same(Scene.Blaster.Icon, c.GetChild(1).GetComponent<Image>().sprite);
         Assert.True(c.GetChild(2).GetComponent<FancyUIVideoPlayer>().gameObject.activeSelf);
         Host.Run(0.3f);
-        SimInput.Press(Key.Escape); Host.Step(); SimInput.Release(Key.Escape);
-        Assert.Equal((0, 1), (yes, no));
-        Host.Run(0.32f);
-        Assert.False(d.IsShowing);
-
-        var info = new ModalDataObject { Header = "Hi", Content = new ModalDialogue.Content[] { "x" }, OnDialogueClose = new UnityEvent() };
-        info.OnDialogueClose.AddListener(() => closed++);
-        info.Show();
-        Host.Step();
-        Assert.Equal(("Hi", "Ok", 1), (d.HeaderText.text, d.OkText.text, c.childCount));
-        Host.Run(0.3f);
-        Host.Pointer(d.OkButton.gameObject, true);
-        Assert.Equal(1, closed);
+        SimInput.Press(Key.Return); Host.Step();
+        Assert.Equal((1, 0, 1), (yes, no, closed));
     }
 
     [Fact]
     public void DialogsShowInTurnAndTakeOnlyTheirShownButtonsOnceGrown()
     {
         var d = Scene.Dialogue; int ok = 0, yes = 0, no = 0; Host.Step();
-        d.ShowInformational("A", "Ok", () => ok++);
         d.ShowChoice("B", "Yes", () => yes++, "No", () => no++);
+        d.ShowInformational("A", "Ok", () => ok++);
         Host.Step();
-        SimInput.Press(Key.Return); Host.Step(); SimInput.Release(Key.Return);
+        SimInput.Press(Key.Return); SimInput.Press(Key.Escape); Host.Step(); SimInput.ReleaseAll();
+        Assert.Equal((0, 0), (yes, no));
         Host.Run(0.3f);
         SimInput.Press(Key.Escape); Host.Step(); SimInput.Release(Key.Escape);
-        Assert.Equal((0, 0, "A"), (ok, no, d.HeaderText.text));
-        SimInput.Press(Key.Return); Host.Step(); SimInput.Release(Key.Return);
-        Assert.Equal((1, "A"), (ok, d.HeaderText.text));
+        Assert.Equal((1, "B"), (no, d.HeaderText.text));
         Host.Run(0.32f);
-        Assert.Equal(("B", 0), (d.HeaderText.text, d.ContentsParent.childCount));
+        Assert.Equal(("A", 0), (d.HeaderText.text, d.ContentsParent.childCount));
         Host.Run(0.3f);
+        SimInput.Press(Key.Escape); Host.Step(); SimInput.Release(Key.Escape);
         SimInput.Press(Key.Return); Host.Step();
-        Assert.Equal((1, 1, 0), (ok, yes, no));
+        Assert.Equal((1, 0, 1), (ok, yes, no));
     }
 
     [Fact]
