@@ -1,6 +1,8 @@
 using System.Collections.Generic;
-using Headless;
+using static Headless.Host;
+using static Headless.SimInput;
 using InControl;
+using static InControl.InputControlType;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -18,7 +20,7 @@ public class ButtonTests : SceneTest
         return go;
     }
 
-    FancyButton Quit()
+    GameObject Quit()
     {
         var b = Add("Quit").AddComponent<Button>();
         b.onClick.AddListener(() => quits++);
@@ -26,95 +28,93 @@ public class ButtonTests : SceneTest
         var play = Scene.PlayButton.GetComponent<Button>();
         play.navigation = new Navigation { selectOnDown = b };
         b.navigation = new Navigation { selectOnDown = play, selectOnUp = play };
-        var f = b.gameObject.AddComponent<FancyButton>();
-        f.IsCancel = true;
-        return f;
+        b.gameObject.AddComponent<FancyButton>().IsCancel = true;
+        return b.gameObject;
     }
 
-    FancyLeftRightList List(int count, int index)
+    FancyLeftRightList List()
     {
         var l = Add("List").AddComponent<FancyLeftRightList>();
         l.Label = Add("Label").AddComponent<TextMeshProUGUI>();
         l.LeftArrow = Add("L"); l.RightArrow = Add("R");
         l.OnIndexChanged.AddListener(Changes.Add);
-        l.SetOptions(new List<string> { "A", "B", "C" }.GetRange(0, count), index);
+        l.SetOptions(new List<string> { "A", "B", "C" }, 1);
         return l;
     }
 
     readonly List<int> Changes = new List<int>();
     static GameObject Selected => EventSystem.current.currentSelectedGameObject;
+    static void Select(GameObject go) => EventSystem.current.SetSelectedGameObject(go);
 
     static void Tap(Key key)
     {
-        SimInput.Press(key); Host.Step(); SimInput.Release(key);
+        Press(key); Step(); Release(key);
     }
 
     [Fact]
-    public void ButtonsNavigateConfirmHoverClickAndPrompt()
+    public void ButtonsNavigateConfirmSelectOnHoverAndShowPrompt()
     {
-        var quit = Quit(); var play = Scene.PlayButton; Host.Run(0.12f);
+        var quit = Quit(); var play = Scene.PlayButton; Run(0.12f);
         Assert.Same(play.gameObject, Selected);
         Assert.Equal("Selected", play.GetComponent<Animator>().state);
-        Assert.True(play.ControlImage.gameObject.activeSelf);
-        Assert.Equal("Return", play.ControlImage.sprite.name);
+        Assert.Equal((true, "Return"), (play.ControlImage.gameObject.activeSelf, play.ControlImage.sprite.name));
         Tap(Key.DownArrow);
-        Assert.Same(quit.gameObject, Selected);
-        Host.Run(0.1f); Tap(Key.Return);
-        Assert.Equal(1, quits);
-        Assert.Equal("Pressed", quit.GetComponent<Animator>().state);
-        SimInput.ConnectController(InputDeviceStyle.XboxOne); SimInput.SetControl(InputControlType.Action4, 1f); Host.Step();
+        Assert.Same(quit, Selected);
+        Run(0.1f); Tap(Key.Return);
+        Assert.Equal((1, "Pressed"), (quits, quit.GetComponent<Animator>().state));
+        ConnectController(InputDeviceStyle.XboxOne); SetControl(Action4, 1f); Step();
         Assert.False(play.ControlImage.gameObject.activeSelf);
-        Host.Pointer(play.gameObject, false);
+        Pointer(play.gameObject, false);
         Assert.Same(play.gameObject, Selected);
-        Host.Pointer(quit.gameObject, true);
+        Pointer(quit, true);
         Assert.Equal(2, quits);
         Assert.Same(Scene.Audio.ButtonClick, Object.FindObjectOfType<AudioSource>().clip);
     }
 
     [Fact]
-    public void ConfirmWaitsAFrameCancelPressesUnselectedCancelNavigationCoolsDown()
+    public void ConfirmWaitsAFrameCancelPressesUnselectedCancelMovesCoolDown()
     {
-        var quit = Quit(); Host.Run(0.12f);
+        var quit = Quit(); Run(0.12f);
         Tap(Key.DownArrow);
-        Assert.Same(quit.gameObject, Selected);
+        Assert.Same(quit, Selected);
         Tap(Key.UpArrow);
-        Assert.Same(quit.gameObject, Selected);
-        Host.Run(0.1f); Tap(Key.UpArrow);
+        Assert.Same(quit, Selected);
+        Run(0.1f); Tap(Key.UpArrow);
         Assert.Same(Scene.PlayButton.gameObject, Selected);
-        SimInput.ConnectController(InputDeviceStyle.XboxOne);
-        SimInput.SetControl(InputControlType.Action2, 1f); Host.Step(); SimInput.ReleaseAll();
+        ConnectController(InputDeviceStyle.XboxOne);
+        SetControl(Action2, 1f); Step(); ReleaseAll();
         Assert.Equal(1, quits);
-        Host.Run(0.1f); Host.Pointer(quit.gameObject, false);
-        SimInput.SetControl(InputControlType.Action1, 1f); SimInput.SetControl(InputControlType.Action2, 1f); Host.Step();
+        Run(0.1f); Pointer(quit, false);
+        SetControl(Action1, 1f); SetControl(Action2, 1f); Step();
         Assert.Equal(1, quits);
-        SimInput.ReleaseAll(); Host.Run(0.1f); Tap(Key.Return);
+        ReleaseAll(); Run(0.1f); Tap(Key.Return);
         Assert.Equal(2, quits);
     }
 
     [Fact]
     public void LeftRightListStepsThroughOptions()
     {
-        var l = List(3, 1); Host.Step();
+        var l = List(); Step();
         Assert.Equal("B", l.Label.text);
-        EventSystem.current.SetSelectedGameObject(l.gameObject);
+        Select(l.gameObject);
         Tap(Key.RightArrow);
         Assert.Equal(("C", 2), (l.SelectedText(), l.SelectedIndex()));
         Assert.True(l.LeftArrow.activeSelf && !l.RightArrow.activeSelf);
         l.SelectPrev(); l.SelectPrev(); l.SelectNext();
         Assert.Equal(new[] { 1, 2, 1, 0, 1 }, Changes);
-        EventSystem.current.SetSelectedGameObject(null); Host.Step();
+        Select(null); Step();
         Assert.False(l.LeftArrow.activeSelf || l.RightArrow.activeSelf);
     }
 
     [Fact]
-    public void ListIgnoresOutOfRangeIndexesAndHeldDirectionsStopAtTheEnds()
+    public void ListIgnoresOutOfRangeAndHeldKeysStopAtEnds()
     {
-        var l = List(2, 1);
-        l.SetOptions(new List<string> { "X", "Y", "Z" }, 3); l.SelectIndex(-1);
+        var l = List();
+        l.SelectIndex(3); l.SelectIndex(-1);
         Assert.Equal((1, "B"), (l.SelectedIndex(), l.Label.text));
-        Host.Step(); EventSystem.current.SetSelectedGameObject(l.gameObject);
-        SimInput.Press(Key.RightArrow); Host.Run(1.5f); SimInput.Release(Key.RightArrow);
-        SimInput.Press(Key.LeftArrow); Host.Run(1.5f);
+        Step(); Select(l.gameObject);
+        Press(Key.RightArrow); Run(1.5f); Release(Key.RightArrow);
+        Press(Key.LeftArrow); Run(1.5f);
         Assert.Equal(new[] { 1, 2, 1, 0 }, Changes);
     }
 }

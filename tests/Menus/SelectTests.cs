@@ -1,7 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using Headless;
+using static Headless.Host;
+using static Headless.SimInput;
 using InControl;
+using static InControl.InputControlType;
+using static ButtonImageMap;
 using UnityEngine;
 using Xunit;
 using F = FancyQualitySettings;
@@ -11,20 +14,19 @@ public class SelectTests : SceneTest
     static string[] Names(List<Sprite> sprites) => sprites.Select(s => s.name).ToArray();
 
     [Fact]
-    public void WeaponSelectMarksLockedAndEquipsTheChoiceOnEveryPlayer()
+    public void WeaponSelectMarksLockedAndEquipsEveryPlayer()
     {
         F.SetVariable(F.Setting.TotalScore, 3000);
         var ws = Scene.WeaponSelect;
         Scene.Game.Players.Add(Object.Instantiate(Scene.Player));
-        Host.Step();
+        Step();
         var items = Enumerable.Range(1, 4).Select(i => ws.transform.GetChild(i).GetComponent<WeaponSelectItem>()).ToArray();
         Assert.Equal(new[] { "Blaster", "Shotgun", "Laser", "Boomerang" }, items.Select(i => i.NameLabel.text));
         Assert.Same(Scene.Laser.Icon, items[2].Icon.sprite);
         Assert.Equal(new[] { false, false, false, true }, items.Select(i => i.LockedIcon.activeSelf));
         Assert.Same(items[0], ws.Selected);
         Assert.False(ws.LeftArrow.activeSelf);
-        SimInput.Press(Key.RightArrow); Host.Step(); SimInput.Release(Key.RightArrow);
-        Host.Run(0.5f);
+        Press(Key.RightArrow); Step(); Release(Key.RightArrow); Run(0.5f);
         Assert.Same(items[1], ws.Selected);
         Assert.Equal(1, F.GetVariable<int>(F.Setting.SelectedWeapon));
         Assert.All(Scene.Game.Players, p => Assert.Equal("Shotgun", p.Weapon.DisplayName));
@@ -34,26 +36,26 @@ public class SelectTests : SceneTest
     }
 
     [Fact]
-    public void BadSavedWeaponFallsBackToLastUnlockedAndAHeldDirectionMovesOnce()
+    public void BadSavedWeaponFallsBackToLastUnlockedHeldKeyMovesOnce()
     {
         F.SetVariable(F.Setting.TotalScore, 1000);
         F.SetVariable(F.Setting.SelectedWeapon, 9);
-        Host.Step();
+        Step();
         Assert.Equal("Shotgun", Scene.WeaponSelect.Selected.NameLabel.text);
-        SimInput.Press(Key.RightArrow); Host.Run(1.5f);
+        Press(Key.RightArrow); Run(1.5f);
         Assert.Equal("Laser", Scene.WeaponSelect.Selected.NameLabel.text);
-        var scene = ArenaScene.Build(); Host.Step();
+        var scene = ArenaScene.Build(); Step();
         Assert.Equal("Shotgun", scene.WeaponSelect.Selected.NameLabel.text);
     }
 
     [Fact]
     public void PromptShowsKeyboardHintsOrTheControllersImages()
     {
-        var p = Scene.Prompt; Host.Step();
+        var p = Scene.Prompt; Step();
         Scene.UI.ShowScreen(UIManager.Screen.InGameUI, false);
-        SimInput.Press(Key.W); Host.Step(); SimInput.Release(Key.W);
+        Press(Key.W); Step(); Release(Key.W);
         Assert.True(p.WASD.activeSelf && p.MouseClick.activeSelf && !p.Move.gameObject.activeSelf);
-        SimInput.ConnectController(InputDeviceStyle.PlayStation4); Host.Step();
+        ConnectController(InputDeviceStyle.PlayStation4); Step();
         Assert.True(!p.WASD.activeSelf && p.Shoot.gameObject.activeSelf);
         Assert.Equal(("PlayStation4.Move", "PlayStation4.Colours"), (p.Move.sprite.name, p.Colours.sprite.name));
     }
@@ -61,25 +63,25 @@ public class SelectTests : SceneTest
     [Fact]
     public void ImagesFollowTheDeviceInUse()
     {
-        Host.Step();
+        Step();
         var map = Scene.UI.ButtonImages; var c = Scene.UI.Controls;
         Assert.Equal(new[] { "Escape" }, Names(map.GetButtonImages(c.Cancel)));
-        SimInput.ConnectController(InputDeviceStyle.XboxOne); SimInput.SetControl(InputControlType.DPadUp, 1f); Host.Step();
+        ConnectController(InputDeviceStyle.XboxOne); SetControl(DPadUp, 1f); Step();
         Assert.Equal(new[] { "XboxOne.Action1" }, Names(map.GetButtonImages(c.Confirm)));
-        Assert.Equal("A", ButtonImageMap.GetButtonDisplayName(InputControlType.Action1, InputManager.ActiveDevice));
+        Assert.Equal("A", GetButtonDisplayName(Action1, InputManager.ActiveDevice));
     }
 
     [Fact]
-    public void ImagesFallBackToActiveDeviceThenKeyboardAndSkipUnmappedBindings()
+    public void ImagesFallBackToActiveDeviceThenKeysAndSkipUnmapped()
     {
-        Host.Step();
+        Step();
         var map = Scene.UI.ButtonImages; var c = Scene.UI.Controls; var player = TwinstickPlayerActions.Create();
         Assert.Equal(new[] { "LeftButton" }, Names(map.GetButtonImages(player.Fire)));
         Assert.Empty(map.GetButtonImages(player.Dash));
-        SimInput.ConnectController(InputDeviceStyle.PlayStation4);
+        ConnectController(InputDeviceStyle.PlayStation4);
         Assert.Equal(new[] { "PlayStation4.Command" }, Names(map.GetButtonImages(c.Menu)));
         Assert.Empty(map.GetButtonImages(c.StartGame));
-        Assert.Equal("DPadUp", ButtonImageMap.GetButtonDisplayName(InputControlType.DPadUp, InputManager.ActiveDevice));
-        Assert.Equal("Action1", ButtonImageMap.GetButtonDisplayName(InputControlType.Action1, null));
+        Assert.Equal("DPadUp", GetButtonDisplayName(DPadUp, InputManager.ActiveDevice));
+        Assert.Equal("Action1", GetButtonDisplayName(Action1, null));
     }
 }
