@@ -414,11 +414,11 @@ namespace Headless
 
         internal static List<Key> HeldKeys() => new List<Key>(keys);
 
-        /// <summary>The pointer stays where it is, as a real one does across scenes (UIManager keeps its last position).</summary>
         internal static void ResetDevices()
         {
             ReleaseAll();
             InputManager.controller = null;
+            MousePosition = default;
             MouseScrollDelta = default;
         }
     }

@@ -70,10 +70,7 @@ namespace Headless
         /// <summary>Drops the player prefs held in memory, so they are read again as a new run would.</summary>
         public static void ReloadPrefs() => PlayerPrefs.Reload();
 
-        /// <summary>
-        /// Destroys every object and resets physics, input, tweens and the server. Time runs on, as
-        /// Unity's does across scene loads, since scripts keep static timestamps.
-        /// </summary>
+        /// <summary>Destroys every object and resets time, physics, input, tweens and the server.</summary>
         public static void Clear()
         {
             foreach (var go in GameObject.all.Where(go => go.transform.parent == null).ToList()) DestroyNow(go);
@@ -82,7 +79,7 @@ namespace Headless
             coroutines.Clear();
             destroyQueue.Clear();
             Errors.Clear();
-            Time.deltaTime = Time.unscaledDeltaTime = 0f;
+            Time.time = Time.unscaledTime = Time.fixedTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
             Time.timeScale = 1f;
             Time.frameCount = 0;
             Physics2D.Reset();
