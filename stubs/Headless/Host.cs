@@ -1,6 +1,6 @@
 // The host's part that Unity's player plays: steps frames (Start, fixed steps with physics,
-// Update, coroutines, tweens, end of frame, destruction), sends focus changes and pointer events,
-// and clears the scene between runs. Not part of the engine's API.
+// Update, tweens (DOTween's own Update), coroutines, end of frame, destruction), sends focus
+// changes and pointer events, and clears the scene between runs. Not part of the engine's API.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -42,8 +42,8 @@ namespace Headless
             Time.deltaTime = frameDelta;
 
             ForEachBehaviour("Update");
-            ResumeCoroutines(false);
             DG.Tweening.DOTween.UpdateFrame();
+            ResumeCoroutines(false);
             ResumeCoroutines(true);
             DestroyDue();
         }
