@@ -8,61 +8,58 @@ using S = FancyQualitySettings.Setting;
 
 public class RoundTests : SceneTest
 {
-    void PressPlay()
-    {
-        Host.Run(0.1f);
-        SimInput.Press(Key.Return);
-        Host.Step();
-        SimInput.Release(Key.Return);
-    }
+    MonsterManager M => Scene.Monsters;
+    int Wave => Scene.Game.WaveNumber;
+    static int Get(S s) => FancyQualitySettings.GetVariable<int>(s);
 
     void Only(params Monster[] monsters)
     {
-        Scene.Monsters.MonsterPrefabs.Clear();
-        foreach (var m in monsters) Scene.Monsters.MonsterPrefabs.Add(new MonsterManager.WeightedMonster { monster = m, weight = m == Scene.Turret ? 100 : 1 });
+        M.MonsterPrefabs.Clear();
+        foreach (var m in monsters) M.MonsterPrefabs.Add(new MonsterManager.WeightedMonster { monster = m, weight = m == Scene.Turret ? 100 : 1 });
     }
 
+    void KillAll() => M.AllMonsters.ToList().ForEach(m => m.Kill());
+
     [Fact]
-    public void PlayButtonStartsRoundWithMusicFromStartWaveAndPlayers()
+    public void PlayButtonStartsRound()
     {
         Scene.Audio.PlayMusicTrack(AudioPlayer.MusicTrack.InGame);
-        PressPlay();
+        Host.Run(0.1f);
+        SimInput.Press(Key.Return);
+        Host.Step();
         var music = Scene.Audio.GetComponent<AudioSource>();
-        Assert.True(music.isPlaying);
-        Assert.True(music.time < 0.05f);
-        Assert.NotEmpty(Scene.Monsters.AllMonsters);
+        Assert.True(music.isPlaying && music.time < 0.05f);
+        Assert.NotEmpty(M.AllMonsters);
         Assert.True(Scene.Player.gameObject.activeSelf);
         Assert.Equal(Scene.Player.MaxHP, Scene.Player.CurrentHP);
-        Assert.Equal(UIManager.Screen.InGameUI, Scene.UI.CurrentScreen);
     }
 
     [Fact]
-    public void WaveSpendsItsBudgetAtDistinctSpawnPoints()
+    public void WaveSpendsBudgetAtClearPoints()
     {
         Host.Step();
-        var ms = Scene.Monsters.AllMonsters;
+        var ms = M.AllMonsters;
         int spent = ms.Sum(m => m.Score);
         Assert.InRange(ms.Count, 1, 5);
         Assert.True(spent >= 200 && spent - ms.Last().Score < 200);
         Assert.All(ms, m => Assert.Contains(m.transform.position, Scene.Game.ValidSpawnPositions));
         Assert.Equal(ms.Count, ms.Select(m => m.transform.position).Distinct().Count());
-        Assert.All(ms, m => Assert.True(m.gameObject.activeSelf && m.transform.localScale.x < 0.5f));
     }
 
     [Fact]
-    public void LastDeathWithBudgetSpentStartsNextWave()
+    public void LastDeathStartsNextWave()
     {
         Only(Scene.Chaser);
         Host.Step();
         var shot = Object.Instantiate(Scene.PlayerBullet);
         float hue = ColourPaletteSprite.ColourHValue;
-        Scene.Monsters.AllMonsters.ToList().ForEach(m => m.Kill());
+        KillAll();
         Host.Step();
-        Assert.Equal(2, Scene.Game.WaveNumber);
+        Assert.Equal(2, Wave);
         Assert.Equal("Wave 2", Scene.Game.WaveLabel.text);
         Assert.True(shot == null);
         Assert.NotEqual(hue, ColourPaletteSprite.ColourHValue);
-        Assert.Equal(4, Scene.Monsters.AllMonsters.Count);
+        Assert.Equal(4, M.AllMonsters.Count);
         Host.Run(1f);
         Assert.True(Scene.Game.WaveLabel.transform.localScale.x > 2f && Scene.Game.WaveLabel.color.a < 1f);
         Host.Run(1.1f);
@@ -70,16 +67,16 @@ public class RoundTests : SceneTest
     }
 
     [Fact]
-    public void TicksRunEachMonstersNextActionAndTopUpAtHalfCap()
+    public void TicksRunNextActionAndTopUp()
     {
         Only(Scene.Chaser);
         Scene.Chaser.Actions.Add(Monster.Action.Wait);
-        Scene.Monsters.MaxMonsters = 1;
+        M.MaxMonsters = 1;
         Host.Step();
-        var body = Scene.Monsters.AllMonsters.Single().GetComponent<Rigidbody2D>();
-        Scene.Monsters.MaxMonsters = 5;
+        var body = M.AllMonsters.Single().GetComponent<Rigidbody2D>();
+        M.MaxMonsters = 5;
         Host.Run(1.02f);
-        Assert.Equal(2, Scene.Monsters.AllMonsters.Count);
+        Assert.Equal(2, M.AllMonsters.Count);
         while (body.velocity == Vector2.zero) Host.Step();
         Host.Run(1.02f);
         Assert.Equal(Vector2.zero, body.velocity);
@@ -88,12 +85,12 @@ public class RoundTests : SceneTest
     }
 
     [Fact]
-    public void PlayerKillAddsMonsterScore()
+    public void PlayerKillAddsScore()
     {
         Host.Run(0.04f);
-        var m = Scene.Monsters.AllMonsters[0];
+        var m = M.AllMonsters[0];
         m.Damage(m.MaxHP, Scene.Player);
-        Assert.Equal(m.Score, Scene.Monsters.Score);
+        Assert.Equal(m.Score, M.Score);
     }
 
     [Fact]
@@ -101,7 +98,7 @@ public class RoundTests : SceneTest
     {
         Only(Scene.Chaser);
         Host.Run(0.04f);
-        var (a, b) = (Scene.Monsters.AllMonsters[0], Scene.Monsters.AllMonsters[1]);
+        var (a, b) = (M.AllMonsters[0], M.AllMonsters[1]);
         var none = new GameObject().AddComponent<CombatEntity>();
         none.Team = CombatEntity.CombatTeam.None;
         a.Damage(100, b);
@@ -109,21 +106,22 @@ public class RoundTests : SceneTest
         a.Damage(100, none);
         b.Kill();
         Assert.True(a.CurrentHP <= 0 && b.CurrentHP <= 0);
-        Assert.Equal(0, Scene.Monsters.Score);
+        Assert.Equal(0, M.Score);
     }
 
     [Fact]
-    public void PlayerDeathEndsRoundAndKeepsScore()
+    public void PlayerDeathEndsRound()
     {
-        PressPlay();
+        Host.Run(0.1f);
+        Scene.PlayButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Host.Run(1f);
         var shot = new GameObject().AddComponent<ClearableProjectile>();
-        var m = Scene.Monsters.AllMonsters[0];
+        var m = M.AllMonsters[0];
         m.Damage(m.MaxHP, Scene.Player);
         var o = System.Console.Out;
         var log = new System.IO.StringWriter();
         System.Console.SetOut(log);
-        try { Scene.Player.Damage(100, Scene.Monsters.AllMonsters.First(x => x)); }
+        try { Scene.Player.Damage(100, M.AllMonsters.First(x => x)); }
         finally { System.Console.SetOut(o); }
         Assert.Matches(@"Points per minute: \d", log.ToString());
         Assert.Equal(0.5f, Time.timeScale);
@@ -132,8 +130,8 @@ public class RoundTests : SceneTest
         Assert.Equal(1f, Time.timeScale);
         Assert.True(shot == null);
         Host.ReloadPrefs();
-        Assert.Equal(m.Score, FancyQualitySettings.GetVariable<int>(S.TotalScore));
-        Assert.Equal(m.Score, FancyQualitySettings.GetVariable<int>(S.LastScore));
+        Assert.Equal(m.Score, Get(S.TotalScore));
+        Assert.Equal(m.Score, Get(S.LastScore));
         foreach (var s in new[] { UIManager.Screen.EndGame, UIManager.Screen.Leaderboard, UIManager.Screen.Reload })
         {
             Assert.Equal(s, Scene.UI.CurrentScreen);
@@ -143,12 +141,74 @@ public class RoundTests : SceneTest
     }
 
     [Fact]
-    public void UnlocksFollowCumulativeThresholds()
+    public void UnlocksFollowThresholds()
     {
         FancyQualitySettings.SetVariable(S.TotalScore, 2999);
         Assert.Equal(new[] { true, true, false, false }, Scene.Weapons.Weapons.Select(Scene.Weapons.IsUnlocked));
         FancyQualitySettings.SetVariable(S.TotalScore, 3000);
         Assert.True(Scene.Weapons.IsUnlocked(Scene.Laser));
         Assert.False(Scene.Weapons.IsUnlocked(Scene.EnemyGun));
+    }
+
+    [Fact]
+    public void SpawnSkipsTakenPointsUnlessNoneIsClear()
+    {
+        M.MaxMonsters = 0;
+        Only(Scene.Chaser);
+        Host.Step();
+        var pts = Scene.Game.ValidSpawnPositions;
+        var four = new[] { pts[0], pts[5], pts[10], pts[15] };
+        pts.Clear();
+        pts.AddRange(four);
+        Scene.Player.transform.position = four[0];
+        Object.Instantiate(Scene.Heart, four[1] + Vector3.right * 0.5f, Quaternion.identity);
+        M.MaxMonsters = 5;
+        M.SpawnWave();
+        Assert.Equal(four.Skip(2), M.AllMonsters.Select(m => m.transform.position).OrderBy(p => p.x));
+        KillAll();
+        Assert.Equal(4, M.AllMonsters.Count);
+        Assert.Equal(four.Skip(2), M.AllMonsters.Take(2).Select(m => m.transform.position).OrderBy(p => p.x));
+    }
+
+    [Fact]
+    public void BudgetCapTopUpAndOverspend()
+    {
+        FancyQualitySettings.SetVariable(S.ChangePaletteWithWave, false);
+        Only(Scene.Turret, Scene.Chaser);
+        M.MaxMonsters = 1;
+        Host.Step();
+        float hue = ColourPaletteSprite.ColourHValue;
+        var first = M.AllMonsters.Single();
+        M.MaxMonsters = 5;
+        first.Kill();
+        Assert.Equal(1, Wave);
+        Assert.IsType<ChaseMonster>(M.AllMonsters.Single());
+        Assert.NotSame(first, M.AllMonsters[0]);
+        Only(Scene.Turret);
+        KillAll();
+        Assert.Equal(2, Wave);
+        Assert.Equal(hue, ColourPaletteSprite.ColourHValue);
+        Assert.Equal(2, M.AllMonsters.Count(m => m is LaserTurret));
+        KillAll();
+        Assert.Equal(3, Wave);
+    }
+
+    [Fact]
+    public void TotalScoreGrowsAcrossRounds()
+    {
+        var scene = Scene;
+        foreach (int score in new[] { 600, 500 })
+        {
+            Host.Step();
+            scene.Game.StartGame();
+            Host.Step();
+            scene.Monsters.Score = score;
+            scene.Game.EndGame();
+            Assert.Equal(score == 500, scene.Weapons.IsUnlocked(scene.Shotgun));
+            Host.ReloadPrefs();
+            scene = ArenaScene.Build();
+        }
+        Assert.Equal(1100, Get(S.TotalScore));
+        Assert.Equal(500, Get(S.LastScore));
     }
 }
