@@ -1,6 +1,7 @@
 using Headless;
 using UnityEngine;
 using Xunit;
+using F = FancyQualitySettings;
 using S = FancyQualitySettings.Setting;
 
 public class ServiceTests : SceneTest
@@ -8,16 +9,16 @@ public class ServiceTests : SceneTest
     [Fact]
     public void SettingsDefaultUntilSetAndSurviveReload()
     {
-        Assert.Equal(0, FancyQualitySettings.GetVariable<int>(S.SelectedWeapon));
-        Assert.Equal(10f, FancyQualitySettings.GetVariable<float>(S.ControllerAimSensitivity));
-        Assert.True(FancyQualitySettings.GetVariable<bool>(S.ChangePaletteWithWave));
-        FancyQualitySettings.SetVariable(S.SelectedWeapon, 2);
-        FancyQualitySettings.SetVariable(S.ControllerAimSensitivity, 2.5f);
-        FancyQualitySettings.SetVariable(S.ChangePaletteWithWave, false);
+        Assert.Equal(0, F.GetVariable<int>(S.SelectedWeapon));
+        Assert.Equal(10f, F.GetVariable<float>(S.ControllerAimSensitivity));
+        Assert.True(F.GetVariable<bool>(S.ChangePaletteWithWave));
+        F.SetVariable(S.SelectedWeapon, 2);
+        F.SetVariable(S.ControllerAimSensitivity, 2.5f);
+        F.SetVariable(S.ChangePaletteWithWave, false);
         Host.ReloadPrefs();
-        Assert.Equal(2, FancyQualitySettings.GetVariable<int>(S.SelectedWeapon));
-        Assert.Equal(2.5f, FancyQualitySettings.GetVariable<float>(S.ControllerAimSensitivity));
-        Assert.False(FancyQualitySettings.GetVariable<bool>(S.ChangePaletteWithWave));
+        Assert.Equal(2, F.GetVariable<int>(S.SelectedWeapon));
+        Assert.Equal(2.5f, F.GetVariable<float>(S.ControllerAimSensitivity));
+        Assert.False(F.GetVariable<bool>(S.ChangePaletteWithWave));
     }
 
     [Fact]
