@@ -1,0 +1,214 @@
+using System.Linq;
+using Headless;
+using InControl;
+using IxviRen;
+using UnityEngine;
+using Xunit;
+using S = FancyQualitySettings.Setting;
+
+public class RoundTests : SceneTest
+{
+    MonsterManager M => Scene.Monsters;
+    int Wave => Scene.Game.WaveNumber;
+    static int Get(S s) => FancyQualitySettings.GetVariable<int>(s);
+
+    void Only(params Monster[] monsters)
+    {
+        M.MonsterPrefabs.Clear();
+        foreach (var m in monsters) M.MonsterPrefabs.Add(new MonsterManager.WeightedMonster { monster = m, weight = m == Scene.Turret ? 100 : 1 });
+    }
+
+    void KillAll() => M.AllMonsters.ToList().ForEach(m => m.Kill());
+
+    [Fact]
+    public void PlayButtonStartsRound()
+    {
+        Scene.Audio.PlayMusicTrack(AudioPlayer.MusicTrack.InGame);
+        Host.Run(0.1f);
+        SimInput.Press(Key.Return);
+        Host.Step();
+        var music = Scene.Audio.GetComponent<AudioSource>();
+        Assert.True(music.isPlaying && music.time < 0.05f);
+        Assert.NotEmpty(M.AllMonsters);
+        Assert.True(Scene.Player.gameObject.activeSelf);
+        Assert.Equal(Scene.Player.MaxHP, Scene.Player.CurrentHP);
+    }
+
+    [Fact]
+    public void WaveSpendsBudgetAtClearPoints()
+    {
+        Host.Step();
+        var ms = M.AllMonsters;
+        int spent = ms.Sum(m => m.Score);
+        Assert.InRange(ms.Count, 1, 5);
+        Assert.True(spent >= 200 && spent - ms.Last().Score < 200);
+        Assert.All(ms, m => Assert.Contains(m.transform.position, Scene.Game.ValidSpawnPositions));
+        Assert.Equal(ms.Count, ms.Select(m => m.transform.position).Distinct().Count());
+    }
+
+    [Fact]
+    public void LastDeathStartsNextWave()
+    {
+        Only(Scene.Chaser);
+        Host.Step();
+        var shot = Object.Instantiate(Scene.PlayerBullet);
+        float hue = ColourPaletteSprite.ColourHValue;
+        KillAll();
+        Host.Step();
+        Assert.Equal(2, Wave);
+        Assert.Equal("Wave 2", Scene.Game.WaveLabel.text);
+        Assert.True(shot == null);
+        Assert.NotEqual(hue, ColourPaletteSprite.ColourHValue);
+        Assert.Equal(4, M.AllMonsters.Count);
+        Host.Run(1f);
+        Assert.True(Scene.Game.WaveLabel.transform.localScale.x > 2f && Scene.Game.WaveLabel.color.a < 1f);
+        Host.Run(1.1f);
+        Assert.False(Scene.Game.WaveLabel.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TicksRunNextActionAndTopUp()
+    {
+        Only(Scene.Chaser);
+        Scene.Chaser.Actions.Add(Monster.Action.Wait);
+        M.MaxMonsters = 1;
+        Host.Step();
+        var body = M.AllMonsters.Single().GetComponent<Rigidbody2D>();
+        M.MaxMonsters = 5;
+        Host.Run(1.02f);
+        Assert.Equal(2, M.AllMonsters.Count);
+        while (body.velocity == Vector2.zero) Host.Step();
+        Host.Run(1.02f);
+        Assert.Equal(Vector2.zero, body.velocity);
+        Host.Run(1.02f);
+        Assert.NotEqual(Vector2.zero, body.velocity);
+    }
+
+    [Fact]
+    public void PlayerKillAddsScore()
+    {
+        Host.Run(0.04f);
+        var m = M.AllMonsters[0];
+        m.Damage(m.MaxHP, Scene.Player);
+        Assert.Equal(m.Score, M.Score);
+    }
+
+    [Fact]
+    public void OtherKillsAddNoScore()
+    {
+        Only(Scene.Chaser);
+        Host.Run(0.04f);
+        var (a, b) = (M.AllMonsters[0], M.AllMonsters[1]);
+        var none = new GameObject().AddComponent<CombatEntity>();
+        none.Team = CombatEntity.CombatTeam.None;
+        a.Damage(100, b);
+        Assert.Equal(a.MaxHP, a.CurrentHP);
+        a.Damage(100, none);
+        b.Kill();
+        Assert.True(a.CurrentHP <= 0 && b.CurrentHP <= 0);
+        Assert.Equal(0, M.Score);
+    }
+
+    [Fact]
+    public void PlayerDeathEndsRound()
+    {
+        Host.Run(0.1f);
+        Scene.PlayButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Host.Run(1f);
+        var shot = new GameObject().AddComponent<ClearableProjectile>();
+        var m = M.AllMonsters[0];
+        m.Damage(m.MaxHP, Scene.Player);
+        var o = System.Console.Out;
+        var log = new System.IO.StringWriter();
+        System.Console.SetOut(log);
+        try { Scene.Player.Damage(100, M.AllMonsters.First(x => x)); }
+        finally { System.Console.SetOut(o); }
+        Assert.Matches(@"Points per minute: \d", log.ToString());
+        Assert.Equal(0.5f, Time.timeScale);
+        Assert.False(Scene.Audio.GetComponent<AudioSource>().isPlaying);
+        Host.Run(6f);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(shot == null);
+        Host.ReloadPrefs();
+        Assert.Equal(m.Score, Get(S.TotalScore));
+        Assert.Equal(m.Score, Get(S.LastScore));
+        foreach (var s in new[] { UIManager.Screen.EndGame, UIManager.Screen.Leaderboard, UIManager.Screen.Reload })
+        {
+            Assert.Equal(s, Scene.UI.CurrentScreen);
+            Host.Run(0.8f);
+            Scene.UI.PopStack();
+        }
+    }
+
+    [Fact]
+    public void UnlocksFollowThresholds()
+    {
+        FancyQualitySettings.SetVariable(S.TotalScore, 2999);
+        Assert.Equal(new[] { true, true, false, false }, Scene.Weapons.Weapons.Select(Scene.Weapons.IsUnlocked));
+        FancyQualitySettings.SetVariable(S.TotalScore, 3000);
+        Assert.True(Scene.Weapons.IsUnlocked(Scene.Laser));
+        Assert.False(Scene.Weapons.IsUnlocked(Scene.EnemyGun));
+    }
+
+    [Fact]
+    public void SpawnSkipsTakenPointsUnlessNoneIsClear()
+    {
+        M.MaxMonsters = 0;
+        Only(Scene.Chaser);
+        Host.Step();
+        var pts = Scene.Game.ValidSpawnPositions;
+        var four = new[] { pts[0], pts[5], pts[10], pts[15] };
+        pts.Clear();
+        pts.AddRange(four);
+        Scene.Player.transform.position = four[0];
+        Object.Instantiate(Scene.Heart, four[1] + Vector3.right * 0.5f, Quaternion.identity);
+        M.MaxMonsters = 5;
+        M.SpawnWave();
+        Assert.Equal(four.Skip(2), M.AllMonsters.Select(m => m.transform.position).OrderBy(p => p.x));
+        KillAll();
+        Assert.Equal(4, M.AllMonsters.Count);
+        Assert.Equal(four.Skip(2), M.AllMonsters.Take(2).Select(m => m.transform.position).OrderBy(p => p.x));
+    }
+
+    [Fact]
+    public void BudgetCapTopUpAndOverspend()
+    {
+        FancyQualitySettings.SetVariable(S.ChangePaletteWithWave, false);
+        Only(Scene.Turret, Scene.Chaser);
+        M.MaxMonsters = 1;
+        Host.Step();
+        float hue = ColourPaletteSprite.ColourHValue;
+        var first = M.AllMonsters.Single();
+        M.MaxMonsters = 5;
+        first.Kill();
+        Assert.Equal(1, Wave);
+        Assert.IsType<ChaseMonster>(M.AllMonsters.Single());
+        Assert.NotSame(first, M.AllMonsters[0]);
+        Only(Scene.Turret);
+        KillAll();
+        Assert.Equal(2, Wave);
+        Assert.Equal(hue, ColourPaletteSprite.ColourHValue);
+        Assert.Equal(2, M.AllMonsters.Count(m => m is LaserTurret));
+        KillAll();
+        Assert.Equal(3, Wave);
+    }
+
+    [Fact]
+    public void TotalScoreGrowsAcrossRounds()
+    {
+        var scene = Scene;
+        foreach (int score in new[] { 600, 500 })
+        {
+            Host.Step();
+            scene.Game.StartGame();
+            Host.Step();
+            scene.Monsters.Score = score;
+            scene.Game.EndGame();
+            Assert.Equal(score == 500, scene.Weapons.IsUnlocked(scene.Shotgun));
+            Host.ReloadPrefs();
+            scene = ArenaScene.Build();
+        }
+        Assert.Equal(1100, Get(S.TotalScore));
+        Assert.Equal(500, Get(S.LastScore));
+    }
+}
