@@ -13,7 +13,6 @@ public struct Vector2
     public static Vector2 zero => new(0, 0);
     public static Vector2 one => new(1, 1);
     public static Vector2 up => new(0, 1);
-    public static Vector2 down => new(0, -1);
     public static Vector2 left => new(-1, 0);
     public static Vector2 right => new(1, 0);
 
@@ -38,7 +37,6 @@ public struct Vector2
 
     public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
     public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-    public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
 
     public static float Angle(Vector2 from, Vector2 to) => Vector3.Angle(from, to);
 
@@ -82,12 +80,6 @@ public struct Vector3
     public static Vector3 forward => new(0, 0, 1);
     public static Vector3 back => new(0, 0, -1);
 
-    public float this[int index]
-    {
-        get => index switch { 0 => x, 1 => y, 2 => z, _ => throw new IndexOutOfRangeException("Invalid Vector3 index!") };
-        set { if (index == 0) x = value; else if (index == 1) y = value; else if (index == 2) z = value; else throw new IndexOutOfRangeException("Invalid Vector3 index!"); }
-    }
-
     public float sqrMagnitude => x * x + y * y + z * z;
     public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
     public Vector3 normalized => Normalize(this);
@@ -96,7 +88,6 @@ public struct Vector3
     public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
     public static Vector3 operator -(Vector3 a) => new(-a.x, -a.y, -a.z);
     public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
-    public static Vector3 operator *(float d, Vector3 a) => new(a.x * d, a.y * d, a.z * d);
     public static Vector3 operator /(Vector3 a, float d) => new(a.x / d, a.y / d, a.z / d);
     public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
     public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
@@ -106,10 +97,6 @@ public struct Vector3
     public override string ToString() => FormattableString.Invariant($"({x:F2}, {y:F2}, {z:F2})");
 
     public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
-    public static Vector3 Cross(Vector3 a, Vector3 b) => new(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-    public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-    public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => new(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
     public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
     public static Vector3 Normalize(Vector3 value) { float m = value.magnitude; return m > 1E-05f ? value / m : zero; }
 
@@ -117,14 +104,6 @@ public struct Vector3
     {
         float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
         return denominator < 1E-15f ? 0 : (float)Math.Acos(Mathf.Clamp(Dot(from, to) / denominator, -1, 1)) * Mathf.Rad2Deg;
-    }
-
-    public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-    {
-        Vector3 to = target - current;
-        float sqDist = to.sqrMagnitude;
-        if (sqDist == 0 || (maxDistanceDelta >= 0 && sqDist <= maxDistanceDelta * maxDistanceDelta)) return target;
-        return current + to / (float)Math.Sqrt(sqDist) * maxDistanceDelta;
     }
 }
 
@@ -134,14 +113,12 @@ public struct Vector3Int
 
     public Vector3Int(int x, int y, int z) { this.x = x; this.y = y; this.z = z; }
 
-    public static Vector3Int zero => new(0, 0, 0);
     public static Vector3Int up => new(0, 1, 0);
     public static Vector3Int down => new(0, -1, 0);
     public static Vector3Int left => new(-1, 0, 0);
     public static Vector3Int right => new(1, 0, 0);
 
     public static Vector3Int operator +(Vector3Int a, Vector3Int b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
-    public static Vector3Int operator -(Vector3Int a, Vector3Int b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
     public static bool operator ==(Vector3Int a, Vector3Int b) => a.x == b.x && a.y == b.y && a.z == b.z;
     public static bool operator !=(Vector3Int a, Vector3Int b) => !(a == b);
 
@@ -284,13 +261,10 @@ public static class Mathf
 {
     public const float PI = (float)Math.PI;
     public const float Infinity = float.PositiveInfinity;
-    public const float NegativeInfinity = float.NegativeInfinity;
     public const float Deg2Rad = PI * 2 / 360;
     public const float Rad2Deg = 1 / Deg2Rad;
-    public static readonly float Epsilon = float.Epsilon;
 
     public static float Abs(float f) => Math.Abs(f);
-    public static int Abs(int value) => Math.Abs(value);
     public static float Min(float a, float b) => a < b ? a : b;
     public static int Min(int a, int b) => a < b ? a : b;
     public static float Max(float a, float b) => a > b ? a : b;
@@ -299,19 +273,11 @@ public static class Mathf
     public static float Sqrt(float f) => (float)Math.Sqrt(f);
     public static float Sin(float f) => (float)Math.Sin(f);
     public static float Cos(float f) => (float)Math.Cos(f);
-    public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
-    public static float Sign(float f) => f >= 0 ? 1 : -1;
     public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-    public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
     public static float Clamp01(float value) => value < 0 ? 0 : value > 1 ? 1 : value;
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-    public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-    public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0;
     public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0, length);
     public static int RoundToInt(float f) => (int)Math.Round(f);
-    public static int FloorToInt(float f) => (int)Math.Floor(f);
-    public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-    public static bool Approximately(float a, float b) => Math.Abs(b - a) < Max(1E-06f * Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8);
 
     public static float DeltaAngle(float current, float target)
     {
@@ -319,9 +285,6 @@ public static class Mathf
         if (delta > 180) delta -= 360;
         return delta;
     }
-
-    public static float MoveTowards(float current, float target, float maxDelta)
-        => Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
 
     public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed = Infinity)
         => SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
@@ -358,22 +321,12 @@ public struct Color
     public float r, g, b, a;
 
     public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-    public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1; }
 
     public static Color red => new(1, 0, 0, 1);
-    public static Color green => new(0, 1, 0, 1);
-    public static Color blue => new(0, 0, 1, 1);
     public static Color white => new(1, 1, 1, 1);
     public static Color black => new(0, 0, 0, 1);
-    public static Color clear => new(0, 0, 0, 0);
-    public static Color gray => new(0.5f, 0.5f, 0.5f, 1);
-    public static Color yellow => new(1, 0.921568632f, 0.0156862754f, 1);
 
-    public static Color operator +(Color x, Color y) => new(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
-    public static Color operator -(Color x, Color y) => new(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
-    public static Color operator *(Color x, Color y) => new(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
     public static Color operator *(Color x, float d) => new(x.r * d, x.g * d, x.b * d, x.a * d);
-    public static Color operator *(float d, Color x) => new(x.r * d, x.g * d, x.b * d, x.a * d);
     public static bool operator ==(Color x, Color y)
     {
         float dr = x.r - y.r, dg = x.g - y.g, db = x.b - y.b, da = x.a - y.a;
@@ -384,12 +337,6 @@ public struct Color
     public override bool Equals(object other) => other is Color c && r == c.r && g == c.g && b == c.b && a == c.a;
     public override int GetHashCode() => r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1);
     public override string ToString() => FormattableString.Invariant($"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})");
-
-    public static Color Lerp(Color x, Color y, float t)
-    {
-        t = Mathf.Clamp01(t);
-        return new(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
-    }
 
     public static Color HSVToRGB(float H, float S, float V) => HSVToRGB(H, S, V, true);
     public static Color HSVToRGB(float H, float S, float V, bool hdr)
@@ -436,27 +383,17 @@ public struct Color
 
 public static class ColorUtility
 {
-    const string Names = ",red=ff0000,cyan=00ffff,blue=0000ff,darkblue=0000a0,lightblue=add8e6,purple=800080,yellow=ffff00,lime=00ff00,fuchsia=ff00ff,white=ffffff,"
-        + "silver=c0c0c0,grey=808080,black=000000,orange=ffa500,brown=a52a2a,maroon=800000,green=008000,olive=808000,navy=000080,teal=008080,aqua=00ffff,magenta=ff00ff";
-
     static byte To8(float c) => (byte)Math.Round(Mathf.Clamp01(c) * 255);
 
     public static string ToHtmlStringRGB(Color color)
         => FormattableString.Invariant($"{To8(color.r):X2}{To8(color.g):X2}{To8(color.b):X2}");
-    public static string ToHtmlStringRGBA(Color color)
-        => FormattableString.Invariant($"{To8(color.r):X2}{To8(color.g):X2}{To8(color.b):X2}{To8(color.a):X2}");
 
     public static bool TryParseHtmlString(string htmlString, out Color color)
     {
         color = default;
         if (string.IsNullOrEmpty(htmlString)) return false;
         string s = htmlString.ToLowerInvariant();
-        if (s[0] != '#')
-        {
-            int at = Names.IndexOf("," + s + "=", StringComparison.Ordinal);
-            if (at < 0) return false;
-            s = "#" + Names.Substring(at + s.Length + 2, 6);
-        }
+        if (s[0] != '#') return false;
         string hex = s.Substring(1);
         if (hex.Length == 3 || hex.Length == 4)
         {
@@ -506,14 +443,8 @@ public static class Random
         }
     }
 
-    // Not bit-exact with Unity (undocumented): uniform by angle and radius, or height and angle.
+    // Not bit-exact with Unity (undocumented): uniform by angle and radius.
     public static Vector2 insideUnitCircle { get { float a = Range(0, Mathf.PI * 2), r = Mathf.Sqrt(value); return new(Mathf.Cos(a) * r, Mathf.Sin(a) * r); } }
-    public static Vector3 onUnitSphere
-    {
-        get { float z = Range(-1f, 1f), a = Range(0, Mathf.PI * 2), r = Mathf.Sqrt(1 - z * z); return new(Mathf.Cos(a) * r, Mathf.Sin(a) * r, z); }
-    }
-
-    public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0);
 }
 
 public struct Rect
@@ -525,12 +456,4 @@ public struct Rect
     public float width { get; set; }
     public float height { get; set; }
     public Vector2 position { get => new(x, y); set { x = value.x; y = value.y; } }
-    public Vector2 size { get => new(width, height); set { width = value.x; height = value.y; } }
-    public Vector2 center { get => new(x + width / 2, y + height / 2); set { x = value.x - width / 2; y = value.y - height / 2; } }
-    public float xMin { get => x; set { float old = xMax; x = value; width = old - x; } }
-    public float yMin { get => y; set { float old = yMax; y = value; height = old - y; } }
-    public float xMax { get => width + x; set => width = value - x; }
-    public float yMax { get => height + y; set => height = value - y; }
-
-    public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 }
