@@ -9,9 +9,9 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 
-    public enum Ease { Linear, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutSine, OutElastic }
+    public enum Ease { Linear, OutQuad, InCubic, OutElastic }
 
-    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum LoopType { Restart, Yoyo }
 
     /// <summary>
     /// A running tween: it plays from creation, advances by scaled time each frame, and completes
@@ -82,7 +82,6 @@ namespace DG.Tweening
                 f = System.Math.Clamp((t - loop * duration) / duration, 0f, 1f);
             }
             float p = loopType == LoopType.Yoyo && (loop & 1) == 1 ? Evaluate(ease, 1f - f) : Evaluate(ease, f);
-            if (loopType == LoopType.Incremental) { p += loop; }
             apply(p);
         }
 
@@ -95,11 +94,7 @@ namespace DG.Tweening
             switch (e)
             {
                 case Ease.Linear: return t;
-                case Ease.InOutSine: return (1f - System.MathF.Cos(pi * t)) / 2f;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * u * u;
                 case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: return 1f - u * u * u;
                 case Ease.OutElastic: return System.MathF.Pow(2f, -10f * t) * System.MathF.Sin((t * 10f - 0.75f) * (2f * pi / 3f)) + 1f;
                 default: return 1f - u * u;
             }
