@@ -330,9 +330,6 @@ namespace InControl
                 return m > 1f ? new Vector2(x / m, y / m) : new Vector2(x, y);
             }
         }
-
-        public float X => Value.x;
-        public float Y => Value.y;
     }
 }
 
@@ -383,12 +380,6 @@ namespace Headless
         public static void ConnectController(InputDeviceStyle style)
         {
             InputManager.controller = new InputDevice(InputDeviceClass.Controller, style);
-        }
-
-        public static void DisconnectController()
-        {
-            InputManager.controller = null;
-            controls.Clear();
         }
 
         /// <summary>Releases every key, mouse button and controller control; the controller stays connected.</summary>
