@@ -16,17 +16,12 @@ namespace UnityEngine.Events
     {
         [NonSerialized] internal List<Delegate> calls = new List<Delegate>();
         public void RemoveAllListeners() => calls.Clear();
-        protected void InvokeAll(params object[] args)
-        {
-            foreach (var call in calls.ToArray()) call.DynamicInvoke(args);
-        }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void Invoke() { foreach (UnityAction call in calls.ToArray()) call(); }
     }
 
@@ -34,7 +29,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in calls.ToArray()) call(arg0); }
     }
 
@@ -42,7 +36,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => calls.Remove(call);
         public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> call in calls.ToArray()) call(arg0, arg1); }
     }
 }
@@ -106,8 +99,7 @@ namespace UnityEngine.UI
     [Serializable]
     public class AnimationTriggers
     {
-        public string normalTrigger = "Normal", highlightedTrigger = "Highlighted", pressedTrigger = "Pressed",
-            selectedTrigger = "Selected", disabledTrigger = "Disabled";
+        public string normalTrigger = "Normal", pressedTrigger = "Pressed", selectedTrigger = "Selected";
     }
 
     public class Selectable : Behaviour
