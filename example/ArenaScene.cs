@@ -226,7 +226,7 @@ public class ArenaScene
 
         Shooter = Monster<Monster>("Shooter", 30, 200, 1.5f, global::Monster.Action.MoveTowards, global::Monster.Action.ShootAtPlayer,
             global::Monster.Action.Wander, global::Monster.Action.ShootQuad, global::Monster.Action.Wait, global::Monster.Action.ShootOct);
-        Shooter.Weapon = Instantiate(EnemyGun, Shooter.transform);
+        Shooter.Weapon = Object.Instantiate(EnemyGun, Shooter.transform);
         Shooter.ShootSFX = Clip("EnemyShoot", 0.2f);
         Shooter.SpawnOnDeath = Heart.gameObject;
 
@@ -244,12 +244,6 @@ public class ArenaScene
 
         foreach (var (monster, weight) in new (Monster, float)[] { (Chaser, 3f), (Shooter, 2f), (Charger, 1f), (Turret, 1f) })
             Monsters.MonsterPrefabs.Add(new MonsterManager.WeightedMonster { monster = monster, weight = weight });
-    }
-
-    static T Instantiate<T>(T original, Transform parent) where T : Object
-    {
-        var copy = Object.Instantiate(original, parent);
-        return copy;
     }
 
     UIScreen Screen(UIManager.Screen screen)

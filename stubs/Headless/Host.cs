@@ -16,9 +16,6 @@ namespace Headless
         internal static List<UnityEngine.Coroutine> coroutines = new List<UnityEngine.Coroutine>();
         static readonly List<(UnityEngine.Object target, float at)> destroyQueue = new List<(UnityEngine.Object, float)>();
 
-        /// <summary>Exceptions the scripts threw inside messages; Unity logs these and goes on.</summary>
-        public static readonly List<Exception> Errors = new List<Exception>();
-
         /// <summary>Runs one frame of the given real length.</summary>
         public static void Step(float seconds = 0.02f)
         {
@@ -78,7 +75,6 @@ namespace Headless
             pendingStarts.Clear();
             coroutines.Clear();
             destroyQueue.Clear();
-            Errors.Clear();
             Time.time = Time.unscaledTime = Time.fixedTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
             Time.timeScale = 1f;
             Time.frameCount = 0;

@@ -80,7 +80,6 @@ namespace UnityEngine
                 copy.transform.localPosition = src.localPosition;
                 copy.transform.localRotation = src.localRotation;
             }
-            copy.building = false;
             foreach (var go in copy.Hierarchy()) go.building = false;
             if (copy.activeInHierarchy) copy.Activate();
             return (T)map[original];

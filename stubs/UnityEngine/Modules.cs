@@ -21,11 +21,7 @@ namespace UnityEngine
     {
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogException(Exception exception)
-        {
-            Headless.Host.Errors.Add(exception);
-            Console.Error.WriteLine(exception);
-        }
+        public static void LogException(Exception exception) => Console.Error.WriteLine(exception);
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
