@@ -42,7 +42,7 @@ public class AudioPlayer : Singleton<AudioPlayer>
         var source = GetSource(MusicTrack.InGame);
         if (track == MusicTrack.InGame)
         {
-            source.UnPause();
+            source.Play();
         }
         else
         {

@@ -106,7 +106,6 @@ namespace DG.Tweening
     {
         private readonly List<(float time, TweenCallback callback)> items = new List<(float, TweenCallback)>();
         private int next;
-        private int loop;
 
         public Sequence AppendInterval(float interval)
         {
@@ -122,25 +121,10 @@ namespace DG.Tweening
 
         internal override void Goto(float t, bool done)
         {
-            while (active)
+            float local = done ? float.PositiveInfinity : t;
+            while (active && next < items.Count && items[next].time <= local + Eps)
             {
-                bool last = loops >= 0 && loop + 1 >= loops;
-                float local = done && last ? float.PositiveInfinity : t - loop * duration;
-                while (next < items.Count && items[next].time <= local + Eps)
-                {
-                    var callback = items[next++].callback;
-                    callback?.Invoke();
-                    if (!active) { return; }
-                }
-                if (duration > 0f && !last && local + Eps >= duration)
-                {
-                    loop++;
-                    next = 0;
-                }
-                else
-                {
-                    return;
-                }
+                items[next++].callback?.Invoke();
             }
         }
     }

@@ -8,42 +8,26 @@ namespace InControl
     public enum Key
     {
         None,
-        Shift, Alt, Command, Control,
-        LeftShift, LeftAlt, LeftCommand, LeftControl,
-        RightShift, RightAlt, RightCommand, RightControl,
-        Escape, Return, Space, Tab, Backspace, Delete,
+        Escape, Return, Space,
         UpArrow, DownArrow, LeftArrow, RightArrow,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Key0, Key1, Key2, Key3, Key4, Key5, Key6, Key7, Key8, Key9,
-        F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        A, D, G, S, W,
     }
 
-    public enum Mouse
-    {
-        None, LeftButton, RightButton, MiddleButton,
-        NegativeX, PositiveX, NegativeY, PositiveY,
-        PositiveScrollWheel, NegativeScrollWheel,
-        Button4, Button5,
-    }
+    public enum Mouse { None, LeftButton }
 
     public enum InputControlType
     {
         None,
-        LeftStickUp, LeftStickDown, LeftStickLeft, LeftStickRight, LeftStickButton,
-        RightStickUp, RightStickDown, RightStickLeft, RightStickRight, RightStickButton,
+        LeftStickUp, LeftStickDown, LeftStickLeft, LeftStickRight,
+        RightStickUp, RightStickDown, RightStickLeft, RightStickRight,
         DPadUp, DPadDown, DPadLeft, DPadRight,
         Action1, Action2, Action3, Action4,
-        LeftTrigger, RightTrigger, LeftBumper, RightBumper,
-        Command, Start, Back, Select, Menu, Options, Home,
+        RightTrigger, Command,
     }
 
-    public enum InputDeviceClass { Unknown, Controller, Remote, FlightStick, Keyboard, Mouse }
+    public enum InputDeviceClass { Unknown, Controller, Remote, Keyboard, Mouse }
 
-    public enum InputDeviceStyle
-    {
-        Unknown, Xbox360, XboxOne, XboxSeriesX, PlayStation3, PlayStation4, PlayStation5,
-        NintendoSwitch, Steam, AppleMFi,
-    }
+    public enum InputDeviceStyle { Unknown, XboxOne, PlayStation4 }
 
     /// <summary>A key with the modifiers held with it.</summary>
     public struct KeyCombo
@@ -66,13 +50,8 @@ namespace InControl
             }
         }
 
-        /// <summary>The keys held right now. Without modifiersAsKeys, modifiers alone count as nothing.</summary>
-        public static KeyCombo Detect(bool modifiersAsKeys)
-        {
-            var held = Headless.SimInput.HeldKeys();
-            if (!modifiersAsKeys && held.TrueForAll(k => k <= Key.RightControl)) held.Clear();
-            return new KeyCombo(held.ToArray());
-        }
+        /// <summary>The keys held right now, modifiers counted as keys.</summary>
+        public static KeyCombo Detect(bool modifiersAsKeys) => new KeyCombo(Headless.SimInput.HeldKeys().ToArray());
     }
 
     public abstract class BindingSource
@@ -155,13 +134,9 @@ namespace InControl
             if (face < 0 || face > 3) return "";
             switch (style)
             {
-                case InputDeviceStyle.Xbox360:
                 case InputDeviceStyle.XboxOne:
-                case InputDeviceStyle.XboxSeriesX:
                     return new[] { "A", "B", "X", "Y" }[face];
-                case InputDeviceStyle.PlayStation3:
                 case InputDeviceStyle.PlayStation4:
-                case InputDeviceStyle.PlayStation5:
                     return new[] { "Cross", "Circle", "Square", "Triangle" }[face];
                 default:
                     return "";
@@ -268,7 +243,7 @@ namespace InControl
         bool On => Owner.Enabled;
         public float Value => On ? value : 0f;
         public bool IsPressed => On && pressed;
-        public bool WasPressed => On && pressed && (!lastPressed || repeated);
+        public bool WasPressed => On && pressed && !lastPressed;
         public bool WasRepeated => On && repeated;
         public bool WasReleased => On && !pressed && lastPressed;
 
@@ -390,13 +365,7 @@ namespace Headless
             controls.Clear();
         }
 
-        /// <summary>True while the key is held; Shift, Alt, Command and Control also follow their left and right keys.</summary>
-        public static bool IsHeld(Key key)
-        {
-            if (keys.Contains(key)) return true;
-            // The enum puts LeftShift 4 and RightShift 8 after Shift, and so on.
-            return key >= Key.Shift && key <= Key.Control && (keys.Contains(key + 4) || keys.Contains(key + 8));
-        }
+        public static bool IsHeld(Key key) => keys.Contains(key);
 
         public static bool IsHeld(Mouse button) => buttons.Contains(button);
 

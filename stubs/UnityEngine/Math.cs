@@ -338,8 +338,7 @@ public struct Color
     public override int GetHashCode() => r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1);
     public override string ToString() => FormattableString.Invariant($"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})");
 
-    public static Color HSVToRGB(float H, float S, float V) => HSVToRGB(H, S, V, true);
-    public static Color HSVToRGB(float H, float S, float V, bool hdr)
+    public static Color HSVToRGB(float H, float S, float V)
     {
         Color c = white;
         if (S == 0) { c.r = c.g = c.b = V; return c; }
@@ -358,7 +357,6 @@ public struct Color
             case 5: case -1: c.r = V; c.g = p; c.b = q; break;
             default: c.r = c.g = c.b = 0; break;
         }
-        if (!hdr) { c.r = Mathf.Clamp01(c.r); c.g = Mathf.Clamp01(c.g); c.b = Mathf.Clamp01(c.b); }
         return c;
     }
 
@@ -395,16 +393,9 @@ public static class ColorUtility
         string s = htmlString.ToLowerInvariant();
         if (s[0] != '#') return false;
         string hex = s.Substring(1);
-        if (hex.Length == 3 || hex.Length == 4)
-        {
-            var expanded = new char[hex.Length * 2];
-            for (int i = 0; i < hex.Length; i++) expanded[2 * i] = expanded[2 * i + 1] = hex[i];
-            hex = new string(expanded);
-        }
-        if (hex.Length != 6 && hex.Length != 8) return false;
+        if (hex.Length != 6) return false;
         if (!uint.TryParse(hex, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out uint v)) return false;
-        if (hex.Length == 6) v = (v << 8) | 0xFF;
-        color = new((v >> 24) / 255f, ((v >> 16) & 0xFF) / 255f, ((v >> 8) & 0xFF) / 255f, (v & 0xFF) / 255f);
+        color = new((v >> 16) / 255f, ((v >> 8) & 0xFF) / 255f, (v & 0xFF) / 255f, 1f);
         return true;
     }
 }

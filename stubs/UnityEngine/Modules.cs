@@ -28,7 +28,7 @@ namespace UnityEngine
     public static class Application
     {
         public static string dataPath => Path.Combine(Directory.GetCurrentDirectory(), "Assets");
-        public static string persistentDataPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "headless-arena");
+        public static string persistentDataPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "headless-arena");
     }
 
     public static class SystemInfo
@@ -47,7 +47,7 @@ namespace UnityEngine
         public static Vector2 mouseScrollDelta => Headless.SimInput.MouseScrollDelta;
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Confined }
 
     public static class Cursor
     {
@@ -244,7 +244,6 @@ namespace UnityEngine
             offset = Elapsed;
             playing = false;
         }
-        public void UnPause() => Play();
         public void Stop()
         {
             playing = false;

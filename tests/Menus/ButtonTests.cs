@@ -107,14 +107,14 @@ public class ButtonTests : SceneTest
     }
 
     [Fact]
-    public void ListIgnoresOutOfRangeAndHeldKeysStopAtEnds()
+    public void ListIgnoresOutOfRangeStopsAtEndsAndMovesOncePerPress()
     {
         var l = List();
         l.SelectIndex(3); l.SelectIndex(-1);
         Assert.Equal((1, "B"), (l.SelectedIndex(), l.Label.text));
         Step(); Select(l.gameObject);
-        Press(Key.RightArrow); Run(1.5f); Release(Key.RightArrow);
+        Tap(Key.RightArrow); Step(); Tap(Key.RightArrow); Step();
         Press(Key.LeftArrow); Run(1.5f);
-        Assert.Equal(new[] { 1, 2, 1, 0 }, Changes);
+        Assert.Equal(new[] { 1, 2, 1 }, Changes);
     }
 }

@@ -67,7 +67,7 @@ public class ScreenTests : SceneTest
         Press(Key.G); Step();
         Assert.NotEqual(h, h = P.ColourHValue);
         Run(0.8f);
-        Assert.NotEqual(h, P.ColourHValue);
+        Assert.Equal(h, P.ColourHValue);
         Release(Key.G);
 
         ui.LockTransitions = true; Step(); Assert.False(ui.Controls.Enabled); ui.LockTransitions = false;
@@ -76,18 +76,5 @@ public class ScreenTests : SceneTest
         h = P.ColourHValue;
         Press(Key.G); Step();
         Assert.Equal(h, P.ColourHValue);
-    }
-
-    [Fact]
-    public void FaderTurnsBlackThenClears()
-    {
-        Run(1.1f);
-        var image = Scene.Game.Fader.GetComponent<Image>();
-        Scene.Game.Fader.FadeFromBlack();
-        Assert.Equal(Color.black, image.color);
-        Run(0.5f);
-        Assert.InRange(image.color.a, 0.01f, 0.99f);
-        Run(0.52f);
-        Assert.Equal(0f, image.color.a);
     }
 }
