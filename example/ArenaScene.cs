@@ -66,7 +66,7 @@ public class ArenaScene
 
     static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
 
-    static TMP_Text Text(string name, Transform parent, string text = "") 
+    static TMP_Text Text(string name, Transform parent, string text = "")
     {
         var label = Add<TextMeshProUGUI>(name, parent);
         label.text = text;
@@ -114,6 +114,9 @@ public class ArenaScene
     {
         PlayerBullet = Projectile<CombatDamageDealer>("PlayerBullet", CombatEntity.CombatTeam.Player, 15f, 2f, 10);
         EnemyBullet = Projectile<HomingBullet>("EnemyBullet", CombatEntity.CombatTeam.Enemy, 5f, 3f, 1);
+        var spark = Add<DestroyInTime>("Spark", prefabs);
+        spark.Duration = 0.2f;
+        PlayerBullet.SpawnOnHit = EnemyBullet.SpawnOnHit = spark.gameObject;
 
         Blaster = Add<BasicShooter>("Blaster", prefabs);
         Blaster.DisplayName = "Blaster";
@@ -129,6 +132,7 @@ public class ArenaScene
         Shotgun.UnlockThreshold = 1000;
         Shotgun.Cooldown = 0.5f;
         Shotgun.Projectile = PlayerBullet;
+        Shotgun.FireSFX = Clip("ShotgunFire", 0.3f);
 
         Laser = Add<LaserWeapon>("Laser", prefabs);
         Laser.DisplayName = "Laser";
@@ -140,6 +144,7 @@ public class ArenaScene
         Laser.RightIndicator = Add<SpriteRenderer>("RightIndicator", Laser.transform);
         Laser.FireParticles = Add<ParticleSystem>("FireParticles", Laser.transform);
         Laser.ChargeSFX = Clip("Charge", 0.5f);
+        Laser.FireSFX = Clip("LaserFire", 0.4f);
 
         var boomerangProjectile = Projectile<CombatDamageDealer>("BoomerangProjectile", CombatEntity.CombatTeam.Player, 10f, 0f, 10);
         boomerangProjectile.DestroyOnHitEntity = false;
@@ -150,6 +155,8 @@ public class ArenaScene
         Boomerang.Icon = Art("BoomerangIcon");
         Boomerang.UnlockThreshold = 4000;
         Boomerang.Projectile = boomerangProjectile;
+        Boomerang.FireSFX = Clip("Throw", 0.2f);
+        Boomerang.ReturnSFX = Clip("Return", 0.2f);
 
         EnemyGun = Add<BasicShooter>("EnemyGun", prefabs);
         EnemyGun.Cooldown = 0f;
@@ -208,6 +215,7 @@ public class ArenaScene
         monster.DamageCollider = Add<CombatDamageDealer>("Contact", monster.transform);
         monster.DamageCollider.Damage = 1;
         monster.DamageCollider.DestroyOnHitEntity = false;
+        monster.DamageCollider.DestroyOnHitAnything = false;
         var trigger = monster.DamageCollider.gameObject.AddComponent<CircleCollider2D>();
         trigger.isTrigger = true;
         trigger.radius = 0.6f;

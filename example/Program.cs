@@ -11,6 +11,8 @@ public static class Program
     static ArenaScene scene;
     static UIManager.Screen shownScreen;
     static int shownWave = 1, shownScore, shownHP;
+    static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+    static double frameEnd;
 
     public static void Main()
     {
@@ -68,12 +70,15 @@ public static class Program
         Frames(0.02f);
     }
 
-    /// <summary>Steps frames for the given real time, printing what changed.</summary>
+    /// <summary>Steps frames in real time for the given time, printing what changed.</summary>
     static void Frames(float seconds)
     {
         for (float t = 0f; t < seconds - 1e-4f; t += 0.02f)
         {
             Host.Step();
+            frameEnd += 0.02;
+            var wait = frameEnd - clock.Elapsed.TotalSeconds;
+            if (wait > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(wait));
             if (scene.UI.CurrentScreen != shownScreen)
             {
                 shownScreen = scene.UI.CurrentScreen;
@@ -82,7 +87,7 @@ public static class Program
             if (scene.Game.WaveNumber != shownWave)
             {
                 shownWave = scene.Game.WaveNumber;
-                        Console.WriteLine("Wave " + shownWave);
+                Console.WriteLine("Wave " + shownWave);
             }
             if (scene.Monsters.Score != shownScore)
             {
