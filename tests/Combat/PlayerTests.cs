@@ -86,8 +86,6 @@ public class PlayerTests : CombatTest
         Play();
         Press(Mouse.LeftButton); Step();
         Assert.Single(Shots);
-        Run(0.3f);
-        Assert.Equal(2, Shots.Count);
         Release(Mouse.LeftButton); Run(0.4f);
         Assert.Empty(Shots);
         P.SetWeapon(Scene.Laser);

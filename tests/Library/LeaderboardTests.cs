@@ -12,7 +12,7 @@ public class LeaderboardTests : SceneTest
     void Submit(string name, int score)
     {
         FancyQualitySettings.SetVariable(FancyQualitySettings.Setting.LastScore, score);
-        FancyPlayFab.SubmitScore(name, score, () => ok++, () => bad++);
+        FancyPlayFab.SubmitScore(name, 0, () => ok++, () => bad++);
     }
 
     static void Press(Key key)

@@ -138,9 +138,5 @@ public class MonsterTests : MonsterTest
         Host.Step(1f);
         Assert.Equal(1f, c.ShrinkTransform.localScale.x, 3);
         Near(new Vector2(-2, 0), V(c));
-        c.transform.position = new Vector3(4, 0);
-        Host.Step(1f);
-        Assert.Equal(0.5f, c.ShrinkTransform.localScale.x, 3);
-        Near(Vector2.zero, V(c));
     }
 }

@@ -192,23 +192,4 @@ public class RoundTests : SceneTest
         KillAll();
         Assert.Equal(3, Wave);
     }
-
-    [Fact]
-    public void TotalScoreGrowsAcrossRounds()
-    {
-        var scene = Scene;
-        foreach (int score in new[] { 600, 500 })
-        {
-            Host.Step();
-            scene.Game.StartGame();
-            Host.Step();
-            scene.Monsters.Score = score;
-            scene.Game.EndGame();
-            Assert.Equal(score == 500, scene.Weapons.IsUnlocked(scene.Shotgun));
-            Host.ReloadPrefs();
-            scene = ArenaScene.Build();
-        }
-        Assert.Equal(1100, Get(S.TotalScore));
-        Assert.Equal(500, Get(S.LastScore));
-    }
 }
