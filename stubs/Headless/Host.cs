@@ -1,6 +1,6 @@
 // The host's part that Unity's player plays: steps frames (Start, fixed steps with physics,
-// Update, tweens (DOTween's own Update), coroutines, end of frame, destruction), sends focus
-// changes and pointer events, and clears the scene between runs. Not part of the engine's API.
+// Update, tweens (DOTween's own Update), coroutines, end of frame, destruction, scene loads), sends
+// focus changes and pointer events, and clears the scene between runs. Not part of the engine's API.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,6 +15,10 @@ namespace Headless
         internal static readonly List<Behaviour> pendingStarts = new List<Behaviour>();
         internal static List<UnityEngine.Coroutine> coroutines = new List<UnityEngine.Coroutine>();
         static readonly List<(UnityEngine.Object target, float at)> destroyQueue = new List<(UnityEngine.Object, float)>();
+        internal static bool loadPending;
+
+        /// <summary>Builds the scene again when SceneManager.LoadScene loads it.</summary>
+        public static Action SceneBuilder;
 
         /// <summary>Runs one frame of the given real length.</summary>
         public static void Step(float seconds = 0.02f)
@@ -43,6 +47,12 @@ namespace Headless
             ResumeCoroutines(false);
             ResumeCoroutines(true);
             DestroyDue();
+            if (loadPending)
+            {
+                loadPending = false;
+                DestroyScene();
+                SceneBuilder?.Invoke();
+            }
         }
 
         /// <summary>Steps frames until the given real time has passed.</summary>
@@ -70,11 +80,8 @@ namespace Headless
         /// <summary>Destroys every object and resets time, physics, input, tweens and the server.</summary>
         public static void Clear()
         {
-            foreach (var go in GameObject.all.Where(go => go.transform.parent == null).ToList()) DestroyNow(go);
-            GameObject.all.Clear();
-            pendingStarts.Clear();
-            coroutines.Clear();
-            destroyQueue.Clear();
+            DestroyScene();
+            loadPending = false;
             Time.time = Time.unscaledTime = Time.fixedTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
             Time.timeScale = 1f;
             Time.frameCount = 0;
@@ -83,6 +90,15 @@ namespace Headless
             DG.Tweening.DOTween.Reset();
             PlayFab.PlayFabClientAPI.Reset();
             EventSystem.current = null;
+        }
+
+        static void DestroyScene()
+        {
+            foreach (var go in GameObject.all.Where(go => go.transform.parent == null).ToList()) DestroyNow(go);
+            GameObject.all.Clear();
+            pendingStarts.Clear();
+            coroutines.Clear();
+            destroyQueue.Clear();
         }
 
         static void Broadcast(string message, params object[] args)

@@ -254,14 +254,18 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
+    /// <summary>The build holds one scene, the one the host's builder makes.</summary>
     public struct Scene
     {
+        public int buildIndex => 0;
     }
 
     public static class SceneManager
     {
         public static Scene GetActiveScene() => new Scene();
         public static bool SetActiveScene(Scene scene) => true;
+        /// <summary>At the end of the frame the scene's objects go and the scene is built again.</summary>
+        public static void LoadScene(int sceneBuildIndex) => Headless.Host.loadPending = true;
     }
 }
 
