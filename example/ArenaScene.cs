@@ -39,11 +39,13 @@ public class ArenaScene
     Transform prefabs;
     int playerLayer, enemyLayer, projectileLayer;
 
+    /// <summary>Builds the scene, and again on each load of it, into the same handles.</summary>
     public static ArenaScene Build()
     {
         Host.Clear();
         var scene = new ArenaScene();
         scene.Create();
+        Host.SceneBuilder = scene.Create;
         return scene;
     }
 
@@ -254,9 +256,9 @@ public class ArenaScene
             Monsters.MonsterPrefabs.Add(new MonsterManager.WeightedMonster { monster = monster, weight = weight });
     }
 
-    UIScreen Screen(UIManager.Screen screen)
+    T Screen<T>(UIManager.Screen screen) where T : UIScreen
     {
-        var ui = Add<UIScreen>(screen.ToString(), UI.transform);
+        var ui = Add<T>(screen.ToString(), UI.transform);
         UI.Screens[screen] = ui;
         return ui;
     }
@@ -291,7 +293,8 @@ public class ArenaScene
         }
         UI.ButtonImages = images;
 
-        var start = Screen(UIManager.Screen.StartGame).transform;
+        var startScreen = Screen<MenuScreen>(UIManager.Screen.StartGame);
+        var start = startScreen.transform;
         WeaponSelect = Add<WeaponSelectList>("WeaponSelect", start);
         WeaponSelect.Weapons = Weapons;
         WeaponSelect.LeftArrow = Obj("LeftArrow", start);
@@ -307,8 +310,9 @@ public class ArenaScene
             Game.StartGame();
             UI.PushTransition(UIManager.Screen.InGameUI);
         });
+        startScreen.FirstSelected = PlayButton.GetComponent<Button>();
 
-        var inGame = Screen(UIManager.Screen.InGameUI).transform;
+        var inGame = Screen<UIScreen>(UIManager.Screen.InGameUI).transform;
         Prompt = Add<ControlsPrompt>("ControlsPrompt", inGame);
         Prompt.Move = Add<Image>("Move", Prompt.transform);
         Prompt.Aim = Add<Image>("Aim", Prompt.transform);
@@ -326,10 +330,12 @@ public class ArenaScene
         Prompt.MouseClick = Obj("MouseClick", Prompt.transform);
         Prompt.ColoursG = Obj("ColoursG", Prompt.transform);
 
-        ResumeButton = Button("Resume", Screen(UIManager.Screen.MenuMain).transform, UI.PopStack, true);
-        EndGameContinue = Button("Continue", Screen(UIManager.Screen.EndGame).transform, UI.PopStack);
-        LeaderboardContinue = Button("Continue", Screen(UIManager.Screen.Leaderboard).transform, UI.PopStack);
-        Screen(UIManager.Screen.Reload);
+        ResumeButton = Button("Resume", Screen<MenuScreen>(UIManager.Screen.MenuMain).transform, UI.PopStack, true);
+        EndGameContinue = Button("Continue", Screen<MenuScreen>(UIManager.Screen.EndGame).transform, UI.PopStack);
+        LeaderboardContinue = Button("Continue", Screen<MenuScreen>(UIManager.Screen.Leaderboard).transform, UI.PopStack);
+        foreach (var button in new[] { EndGameContinue, LeaderboardContinue })
+            button.transform.parent.GetComponent<MenuScreen>().FirstSelected = button.GetComponent<Button>();
+        Screen<ReloadScreen>(UIManager.Screen.Reload);
     }
 
     void CreateDialogue()

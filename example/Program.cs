@@ -42,8 +42,6 @@ public static class Program
         Console.WriteLine("Round over: TotalScore " + FancyQualitySettings.GetVariable<int>(FancyQualitySettings.Setting.TotalScore)
             + ", LastScore " + FancyQualitySettings.GetVariable<int>(FancyQualitySettings.Setting.LastScore));
 
-        Host.Pointer(scene.EndGameContinue.gameObject, false);
-        Frames(0.1f);
         Tap(Key.Return);
         Frames(1f);
 
@@ -51,6 +49,12 @@ public static class Program
             () => FancyPlayFab.UpdateLeaderboards(PrintLeaderboard, () => Console.WriteLine("Leaderboard offline")),
             () => Console.WriteLine("Score not sent"));
         Frames(0.1f);
+
+        // The Reload screen loads the scene again: the title screen of the next round.
+        Tap(Key.Return);
+        Frames(1f);
+        Console.WriteLine("Next round: TotalScore " + FancyQualitySettings.GetVariable<int>(FancyQualitySettings.Setting.TotalScore)
+            + ", unlocked " + string.Join(", ", scene.Weapons.Weapons.Where(scene.Weapons.IsUnlocked).Select(w => w.DisplayName)));
     }
 
     static void PrintLeaderboard()
@@ -94,7 +98,7 @@ public static class Program
                 shownScore = scene.Monsters.Score;
                 Console.WriteLine("Score " + shownScore);
             }
-            if (scene.Player.CurrentHP != shownHP && scene.Player.gameObject.activeSelf)
+            if (scene.Player.CurrentHP != shownHP && scene.Player.CurrentHP > 0 && scene.Player.gameObject.activeSelf)
             {
                 shownHP = scene.Player.CurrentHP;
                 Console.WriteLine("Player HP " + shownHP);
