@@ -26,4 +26,12 @@ public abstract class SceneTest
         UnityEngine.Random.InitState(1);
         Scene = ArenaScene.Build();
     }
+
+    /// <summary>Starts a round as the Play button does and waits until the title screen has gone.</summary>
+    protected void PressPlay()
+    {
+        Headless.Host.Step();
+        Scene.PlayButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Headless.Host.Run(0.8f);
+    }
 }

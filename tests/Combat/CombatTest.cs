@@ -22,11 +22,10 @@ public abstract class CombatTest : SceneTest
     protected void Play(WeaponBase weapon = null)
     {
         Scene.Monsters.MaxMonsters = 0;
-        Host.Step();
         SimInput.ConnectController(InControl.InputDeviceStyle.XboxOne);
-        Scene.Game.StartGame();
+        PressPlay();
         if (weapon) P.SetWeapon(weapon);
-        Host.Run(1f);
+        Host.Run(0.2f);
     }
 
     protected static Probe Foe(float x, float y, CombatEntity.CombatTeam team = CombatEntity.CombatTeam.Enemy)

@@ -10,8 +10,7 @@ public abstract class MonsterTest : SceneTest
     {
         Scene.Monsters.MonsterPrefabs.RemoveAll(w => w.monster != template);
         Scene.Monsters.MaxMonsters = count;
-        Host.Step();
-        Scene.Game.StartGame();
+        PressPlay();
         var m = (T)Scene.Monsters.AllMonsters[0];
         m.transform.position = new Vector3(x, y);
         return m;
@@ -62,16 +61,18 @@ public class MonsterTests : MonsterTest
     [Fact]
     public void SpawningMonsterSkipsItsTicksUntilGrownUnlessHit()
     {
-        var a = Spawn(Scene.Chaser, 4, 0, 2);
-        var b = Scene.Monsters.AllMonsters[1];
+        Spawn(Scene.Chaser, 0, 0, 2);
+        Scene.Monsters.TickTime = 0.5f;
+        Scene.Monsters.AllMonsters.ToList().ForEach(m => m.Kill());
+        Host.Step(); // wave 2's first tick
+        var (a, b) = (Scene.Monsters.AllMonsters[0], Scene.Monsters.AllMonsters[1]);
+        a.transform.position = new Vector3(4, 0);
         b.transform.position = new Vector3(-4, 0);
-        Host.Step();
         b.Damage(1, Scene.Player);
-        Host.Run(0.4f);
-        Host.Step(1f);
+        Host.Run(0.52f);
         Near(Vector2.zero, V(a));
         Near(new Vector2(2, 0), V(b));
-        Host.Step(1f);
+        Host.Run(0.6f);
         Near(new Vector2(-2, 0), V(a));
     }
 

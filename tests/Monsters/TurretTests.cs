@@ -9,7 +9,6 @@ public class TurretTests : MonsterTest
     LaserTurret Turret()
     {
         var t = Spawn(Scene.Turret, 0, 0);
-        Host.Step();
         beam = t.transform.GetChild(2);
         return t;
     }
@@ -30,7 +29,7 @@ public class TurretTests : MonsterTest
     {
         Turret();
         Scene.Player.transform.position = Quaternion.Euler(0, 0, 45) * beam.up * 4f;
-        Host.Run(1f);
+        Host.Run(0.2f);
         float a;
         int frames = 0;
         do { a = Angle; Host.Step(); frames++; } while (a != Angle && frames < 200);
@@ -53,7 +52,7 @@ public class TurretTests : MonsterTest
         Scene.Player.transform.position = beam.up * 4f;
         var foe = Dummy(CombatEntity.CombatTeam.Player, beam.up * -4f);
         var ally = Dummy(CombatEntity.CombatTeam.Enemy, beam.right * 4f);
-        Host.Run(1f);
+        Host.Run(0.2f);
         GameManager.Pause(this);
         Host.Run(1f);
         GameManager.Unpause(this);

@@ -9,13 +9,6 @@ public class PauseTests : SceneTest
 {
     System.TimeSpan Clock => ((System.Diagnostics.Stopwatch)typeof(GameManager).GetField("stopwatch", BF.NonPublic | BF.Instance).GetValue(Scene.Game)).Elapsed;
 
-    void Play()
-    {
-        Host.Step();
-        Scene.Game.StartGame();
-        Host.Run(0.1f);
-    }
-
     static void Tap(Key key)
     {
         SimInput.Press(key);
@@ -26,7 +19,7 @@ public class PauseTests : SceneTest
     [Fact]
     public void PauseFreezesPlay()
     {
-        Play();
+        PressPlay();
         var shot = Object.Instantiate(Scene.PlayerBullet);
         var bodies = Scene.Monsters.AllMonsters.Select(m => m.GetComponent<Rigidbody2D>()).Append(shot.GetComponent<Rigidbody2D>()).ToList();
         GameManager.Pause(this);
@@ -50,7 +43,7 @@ public class PauseTests : SceneTest
     [Fact]
     public void PauseCountsOwnersAndStopsClock()
     {
-        Play();
+        PressPlay();
         GameManager.Pause(this);
         GameManager.Pause(this);
         try
@@ -72,25 +65,27 @@ public class PauseTests : SceneTest
     }
 
     [Fact]
-    public void MenuOrFocusLossOpensMenu()
+    public void MenuOrFocusLossOpensPausingMenuOnlyDuringPlay()
     {
-        Play();
-        GameManager.Pause(this);
-        try
-        {
-            Tap(Key.Escape);
-            Host.Focus(false);
-            Host.Step();
-            Assert.Equal(0, Scene.UI.StackCount());
-        }
-        finally { GameManager.Unpause(this); }
+        Host.Step();
         Tap(Key.Escape);
-        Assert.Equal(UIManager.Screen.MenuMain, Scene.UI.CurrentScreen);
-        Assert.Equal(2, Scene.UI.StackCount());
-        Host.Run(1f);
-        Scene.UI.PopStack();
-        Host.Run(1f);
-        Assert.Equal(UIManager.Screen.InGameUI, Scene.UI.CurrentScreen);
+        Host.Focus(false);
+        Assert.Equal(0, Scene.UI.StackCount());
+        Scene.Monsters.MonsterPrefabs.RemoveAll(w => w.monster != Scene.Chaser);
+        PressPlay();
+        Host.Run(1.2f);
+        Tap(Key.Escape);
+        Assert.Equal((UIManager.Screen.MenuMain, 2), (Scene.UI.CurrentScreen, Scene.UI.StackCount()));
+        var m = Scene.Monsters.AllMonsters[0].transform;
+        Host.Step();
+        var (t, at) = (Clock, m.position);
+        Host.Run(3f);
+        Host.Focus(false);
+        Assert.Equal((t, at, 2), (Clock, m.position, Scene.UI.StackCount()));
+        Tap(Key.Escape);
+        Host.Run(0.8f);
+        Assert.Equal((UIManager.Screen.InGameUI, 1), (Scene.UI.CurrentScreen, Scene.UI.StackCount()));
+        Assert.False(GameManager.IsPaused);
         Host.Focus(false);
         Assert.Equal(UIManager.Screen.MenuMain, Scene.UI.CurrentScreen);
     }

@@ -25,11 +25,13 @@ public class RoundTests : SceneTest
     {
         Scene.Audio.PlayMusicTrack(AudioPlayer.MusicTrack.InGame);
         Host.Run(0.1f);
+        Assert.Empty(M.AllMonsters);
         SimInput.Press(Key.Return);
         Host.Step();
         var music = Scene.Audio.GetComponent<AudioSource>();
         Assert.True(music.isPlaying && music.time < 0.05f);
         Assert.NotEmpty(M.AllMonsters);
+        Assert.Equal(1, Wave);
         Assert.True(Scene.Player.gameObject.activeSelf);
         Assert.Equal(Scene.Player.MaxHP, Scene.Player.CurrentHP);
     }
@@ -37,7 +39,7 @@ public class RoundTests : SceneTest
     [Fact]
     public void WaveSpendsBudgetAtClearPoints()
     {
-        Host.Step();
+        PressPlay();
         var ms = M.AllMonsters;
         int spent = ms.Sum(m => m.Score);
         Assert.InRange(ms.Count, 1, 5);
@@ -50,7 +52,7 @@ public class RoundTests : SceneTest
     public void LastDeathStartsNextWave()
     {
         Only(Scene.Chaser);
-        Host.Step();
+        PressPlay();
         var shot = Object.Instantiate(Scene.PlayerBullet);
         float hue = ColourPaletteSprite.ColourHValue;
         KillAll();
@@ -72,7 +74,8 @@ public class RoundTests : SceneTest
         Only(Scene.Chaser);
         Scene.Chaser.Actions.Add(Monster.Action.Wait);
         M.MaxMonsters = 1;
-        Host.Step();
+        PressPlay();
+        Scene.Player.transform.position = new Vector3(50, 0);
         var body = M.AllMonsters.Single().GetComponent<Rigidbody2D>();
         M.MaxMonsters = 5;
         Host.Run(1.02f);
@@ -87,7 +90,7 @@ public class RoundTests : SceneTest
     [Fact]
     public void PlayerKillAddsScore()
     {
-        Host.Run(0.04f);
+        PressPlay();
         var m = M.AllMonsters[0];
         m.Damage(m.MaxHP, Scene.Player);
         Assert.Equal(m.Score, M.Score);
@@ -97,7 +100,7 @@ public class RoundTests : SceneTest
     public void OtherKillsAddNoScore()
     {
         Only(Scene.Chaser);
-        Host.Run(0.04f);
+        PressPlay();
         var (a, b) = (M.AllMonsters[0], M.AllMonsters[1]);
         var none = new GameObject().AddComponent<CombatEntity>();
         none.Team = CombatEntity.CombatTeam.None;
@@ -132,12 +135,27 @@ public class RoundTests : SceneTest
         Host.ReloadPrefs();
         Assert.Equal(m.Score, Get(S.TotalScore));
         Assert.Equal(m.Score, Get(S.LastScore));
-        foreach (var s in new[] { UIManager.Screen.EndGame, UIManager.Screen.Leaderboard, UIManager.Screen.Reload })
+        Assert.Equal((UIManager.Screen.EndGame, 4), (Scene.UI.CurrentScreen, Scene.UI.StackCount()));
+    }
+
+    [Fact]
+    public void LeaderboardContinueLoadsTheSceneAgain()
+    {
+        Only(Scene.Chaser);
+        PressPlay();
+        M.AllMonsters.ToList().ForEach(m => m.Damage(m.MaxHP, Scene.Player));
+        Scene.Player.Damage(100, M.AllMonsters[0]);
+        Host.Run(4f);
+        for (int i = 0; i < 2; i++)
         {
-            Assert.Equal(s, Scene.UI.CurrentScreen);
+            SimInput.Press(Key.Return);
+            Host.Step();
+            SimInput.Release(Key.Return);
             Host.Run(0.8f);
-            Scene.UI.PopStack();
         }
+        Assert.Equal((UIManager.Screen.StartGame, 1, 0), (Scene.UI.CurrentScreen, Wave, M.Score));
+        Assert.True(GameManager.IsPaused && M.AllMonsters.Count == 0);
+        Assert.Equal(200, Get(S.TotalScore));
     }
 
     [Fact]
@@ -155,7 +173,7 @@ public class RoundTests : SceneTest
     {
         M.MaxMonsters = 0;
         Only(Scene.Chaser);
-        Host.Step();
+        PressPlay();
         var pts = Scene.Game.ValidSpawnPositions;
         var four = new[] { pts[0], pts[5], pts[10], pts[15] };
         pts.Clear();
@@ -176,7 +194,7 @@ public class RoundTests : SceneTest
         FancyQualitySettings.SetVariable(S.ChangePaletteWithWave, false);
         Only(Scene.Turret, Scene.Chaser);
         M.MaxMonsters = 1;
-        Host.Step();
+        PressPlay();
         float hue = ColourPaletteSprite.ColourHValue;
         var first = M.AllMonsters.Single();
         M.MaxMonsters = 5;
