@@ -27,6 +27,14 @@ public abstract class SceneTest
         Scene = ArenaScene.Build();
     }
 
+    /// <summary>Presses a key for one frame.</summary>
+    protected static void Tap(InControl.Key key)
+    {
+        Headless.SimInput.Press(key);
+        Headless.Host.Step();
+        Headless.SimInput.Release(key);
+    }
+
     /// <summary>Starts a round as the Play button does and waits until the title screen has gone.</summary>
     protected void PressPlay()
     {

@@ -46,11 +46,6 @@ public class ButtonTests : SceneTest
     static GameObject Selected => EventSystem.current.currentSelectedGameObject;
     static void Select(GameObject go) => EventSystem.current.SetSelectedGameObject(go);
 
-    static void Tap(Key key)
-    {
-        Press(key); Step(); Release(key);
-    }
-
     [Fact]
     public void ButtonsNavigateConfirmSelectOnHoverAndShowPrompt()
     {

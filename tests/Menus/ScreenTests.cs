@@ -2,7 +2,6 @@ using static Headless.Host;
 using static Headless.SimInput;
 using InControl;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using P = ColourPaletteSprite;
 using S = UIManager.Screen;

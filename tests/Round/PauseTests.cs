@@ -9,13 +9,6 @@ public class PauseTests : SceneTest
 {
     System.TimeSpan Clock => ((System.Diagnostics.Stopwatch)typeof(GameManager).GetField("stopwatch", BF.NonPublic | BF.Instance).GetValue(Scene.Game)).Elapsed;
 
-    static void Tap(Key key)
-    {
-        SimInput.Press(key);
-        Host.Step();
-        SimInput.Release(key);
-    }
-
     [Fact]
     public void PauseFreezesPlay()
     {

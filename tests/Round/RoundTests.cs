@@ -148,9 +148,7 @@ public class RoundTests : SceneTest
         Host.Run(4f);
         for (int i = 0; i < 2; i++)
         {
-            SimInput.Press(Key.Return);
-            Host.Step();
-            SimInput.Release(Key.Return);
+            Tap(Key.Return);
             Host.Run(0.8f);
         }
         Assert.Equal((UIManager.Screen.StartGame, 1, 0), (Scene.UI.CurrentScreen, Wave, M.Score));
