@@ -33,6 +33,7 @@ public class Boomerang : WeaponBase
         {
             projectileInstance = CombatDamageDealer.Spawn(Projectile, Owner);
             projectileInstance.gameObject.SetActive(false);
+            projectileInstance.HitAnything.AddListener(OnHitSomething);
         }
 
         if(!projectileInstance.gameObject.activeSelf)
@@ -41,8 +42,6 @@ public class Boomerang : WeaponBase
             projectileInstance.transform.position = transform.position;
             projectileInstance.transform.up = Owner.Aim;
             projectileInstance.GetComponent<RigidMover>().Speed = baseSpeed;
-            // Adds the hit listener on every throw.
-            projectileInstance.HitAnything.AddListener(OnHitSomething);
 
             Singleton<AudioPlayer>.Instance.Play(FireSFX, transform.position + Owner.Aim.v3());
 
@@ -75,7 +74,7 @@ public class Boomerang : WeaponBase
 
     void Update()
     {
-        if(projectileInstance != null)
+        if(projectileInstance != null && projectileInstance.gameObject.activeSelf)
         {
             if(!returning)
             {

@@ -114,6 +114,7 @@ public class LaserTurret : Monster
             // anyone still on a beam line at that moment is hit.
             if(Time.time > timer + Singleton<MonsterManager>.Instance.TickTime / 2f)
             {
+                var hitEntities = new HashSet<CombatEntity>();
                 for (int i = 0; i < NumLasers; i++)
                 {
                     float rotation = currentRotation + i * 360f / NumLasers;
@@ -123,10 +124,10 @@ public class LaserTurret : Monster
                     foreach (var hit in hits)
                     {
                         var entity = hit.transform.GetComponentInParent<CombatEntity>();
-                        if (entity != null && entity.Team != Team)
+                        if (entity != null && entity.Team != Team && hitEntities.Add(entity))
                         {
                             // An entity on more than one beam line, or hit by several colliders,
-                            // takes damage once for each hit.
+                            // takes damage once per shot.
                             entity.Damage(HitDamage, this);
                         }
                     }

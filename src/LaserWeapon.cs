@@ -16,6 +16,7 @@ public class LaserDamageDealer : CombatDamageDealer
                 if(hit.collider.GetComponentInParent<CombatEntity>() == entity)
                 {
                     base.OnHit(entity, hit.point);
+                    break;
                 }
             }
         }
@@ -84,8 +85,8 @@ public class LaserWeapon : WeaponBase
 
             // Indicators start IndicatorSpread either side and converge to the centre as the
             // charge completes.
-            LeftIndicator.transform.localPosition = new Vector3(-IndicatorSpread, LeftIndicator.transform.localPosition.y, LeftIndicator.transform.position.z);
-            RightIndicator.transform.localPosition = new Vector3(IndicatorSpread, RightIndicator.transform.localPosition.y, RightIndicator.transform.position.z);
+            LeftIndicator.transform.localPosition = new Vector3(-IndicatorSpread, LeftIndicator.transform.localPosition.y, LeftIndicator.transform.localPosition.z);
+            RightIndicator.transform.localPosition = new Vector3(IndicatorSpread, RightIndicator.transform.localPosition.y, RightIndicator.transform.localPosition.z);
 
             LeftIndicatorMove = LeftIndicator.transform.DOLocalMoveX(0f, ChargeLength).SetEase(Ease.InCubic);
             RightIndicatorMove = RightIndicator.transform.DOLocalMoveX(0f, ChargeLength).SetEase(Ease.InCubic);
@@ -130,11 +131,12 @@ public class LaserWeapon : WeaponBase
             FireParticles.Play();
 
             // Hits everything within CastRadius along the aim out to 1000 units, passing through
-            // targets; only other teams take damage.
+            // targets; only other teams take damage, once each.
+            var hitEntities = new System.Collections.Generic.HashSet<CombatEntity>();
             foreach(var hit in Physics2D.CircleCastAll(Owner.transform.position, CastRadius, Owner.Aim, 1000))
             {
                 var entity = hit.collider.GetComponentInParent<CombatEntity>();
-                if(entity != null && entity.Team != Owner.Team)
+                if(entity != null && entity.Team != Owner.Team && hitEntities.Add(entity))
                 {
                     entity.Damage(Damage, Owner);
                 }

@@ -44,6 +44,7 @@ public class WeaponTests : CombatTest
         Play(Scene.Laser);
         var laser = (LaserWeapon)P.Weapon;
         var foe = Foe(0, 4); var ally = Foe(0, 2, P.Team);
+        foe.gameObject.AddComponent<BoxCollider2D>();
         Press(Mouse.LeftButton); Run(0.3f);
         Assert.InRange(laser.LeftIndicator.color.a, 0.01f, 0.99f);
         Assert.InRange(laser.RightIndicator.transform.localPosition.x, 0.01f, 1.99f);
@@ -65,8 +66,12 @@ public class WeaponTests : CombatTest
             return d;
         }
         var on = Beam(0, 3); var off = Beam(3, 0);
-        Foe(0, 3.8f); Foe(3, 0.8f); Step();
+        on.SpawnOnHit = Scene.Heart.gameObject;
+        var part = new GameObject("Part").AddComponent<CircleCollider2D>().transform;
+        part.SetParent(Foe(0, 3.8f).transform); part.position = new Vector3(0, 5);
+        Foe(3, 0.8f); Step();
         Assert.False(on); Assert.True(off);
+        Assert.Single(HeartPickup.AllHeartPickups);
     }
 
     [Fact]
@@ -96,6 +101,9 @@ public class WeaponTests : CombatTest
         Assert.True(b.position.x < 2.5f);
         Run(0.3f);
         Assert.False(b.gameObject.activeSelf);
+        P.transform.position = new Vector3(20, 0); Run(0.3f);
+        P.transform.position = b.position; var cam = Camera.main.transform.position; Run(0.1f);
+        Assert.Equal(cam, Camera.main.transform.position);
     }
 
     [Fact]

@@ -52,6 +52,7 @@ public class TurretTests : MonsterTest
         Scene.Player.transform.position = beam.up * 4f;
         var foe = Dummy(CombatEntity.CombatTeam.Player, beam.up * -4f);
         var ally = Dummy(CombatEntity.CombatTeam.Enemy, beam.right * 4f);
+        var onTwo = Dummy(CombatEntity.CombatTeam.Player, (beam.up + beam.right) * 1.2f);
         Host.Run(0.2f);
         GameManager.Pause(this);
         Host.Run(1f);
@@ -62,6 +63,7 @@ public class TurretTests : MonsterTest
         Host.Run(0.2f);
         Assert.Equal(4, Scene.Player.CurrentHP);
         Assert.Equal(99, foe.CurrentHP);
+        Assert.Equal(99, onTwo.CurrentHP);
         Assert.Equal(100, ally.CurrentHP);
     }
 }
