@@ -197,8 +197,8 @@ public class GameManager : Singleton<GameManager>
         // does not do here.
         Physics2D.autoSimulation = !IsPaused;
 
-        // A player at 0 HP is deactivated every frame, and a healed player is reactivated.
-        Players.ForEach(player => player.gameObject.SetActive(player.CurrentHP > 0));
+        // A player at 0 HP is deactivated every frame; only StartGame activates players.
+        Players.ForEach(player => player.gameObject.SetActive(player.gameObject.activeSelf && player.CurrentHP > 0));
 
         if (!IsPaused && Singleton<UIManager>.Instance.Controls.Menu.WasPressed)
         {

@@ -9,6 +9,7 @@ public class ArenaTests : SceneTest
     [Fact]
     public void StartBuildsWallsAndSpawnGridHidesPlayersAndFadesIn()
     {
+        Scene.Player.CurrentHP = Scene.Player.MaxHP;
         Host.Step();
         var game = Scene.Game;
         float halfHeight = 10f * (float)System.Math.Tan(System.Math.PI / 6), halfWidth = halfHeight * 16f / 9f;
