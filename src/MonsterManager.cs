@@ -60,8 +60,8 @@ public class MonsterManager : Singleton<MonsterManager>
 
     public void SpawnWave()
     {
-        // Each pass spawns one monster. The loop stops when the budget is spent or the cap is
-        // reached.
+        // Each pass spawns one monster. The loop stops when the budget is spent, the cap is
+        // reached, or there is no spawn point or monster prefab.
         while (Budget > 0 && AllMonsters.Count < MaxMonsters)
         {
             var originalValidSpawns = GameManager.Instance.ValidSpawnPositions.Where((pos) => { return IsValidSpawn(pos); });
@@ -106,6 +106,10 @@ public class MonsterManager : Singleton<MonsterManager>
                 SpawnMonster(monster, validSpawns.RandomElement());
                 // A monster's Score doubles as its spawn cost.
                 Budget -= monster.Score;
+            }
+            else
+            {
+                break;
             }
 
         }
