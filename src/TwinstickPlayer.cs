@@ -68,7 +68,7 @@ public class TwinstickPlayer : CombatEntity
 
         var speedMod = 1f;
         // While firing, move and dash speed are scaled by the weapon's factor.
-        if (Controls.Fire.IsPressed)
+        if (Controls.Fire.IsPressed && Weapon != null)
         {
             speedMod = Weapon.SpeedModWhileFiring;
         }
@@ -138,7 +138,7 @@ public class TwinstickPlayer : CombatEntity
             // Dividing by AimModWhileFiring changes the time while firing.
             var sensitivity = 1 / FancyQualitySettings.GetVariable<float>(FancyQualitySettings.Setting.ControllerAimSensitivity);
 
-            if (Controls.Fire.IsPressed)
+            if (Controls.Fire.IsPressed && Weapon != null)
             {
                 sensitivity /= Weapon.AimModWhileFiring;
             }
