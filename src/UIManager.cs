@@ -118,8 +118,7 @@ public class UIManager : Singleton<UIManager>
 	}
 
 	/// <summary>
-	/// The stack must keep at least one entry below the popped one, otherwise Peek throws on an
-	/// empty stack.
+	/// The last entry is never popped, so there is always a screen below the popped one to show.
 	/// </summary>
 	public void PopStack()
 	{
@@ -128,7 +127,7 @@ public class UIManager : Singleton<UIManager>
 			return;
 		}
 
-		if(TransitionStack.Count > 0)
+		if(TransitionStack.Count > 1)
 		{
 			TransitionStack.Pop();
 			ShowScreen(TransitionStack.Peek());

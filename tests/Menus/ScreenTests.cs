@@ -45,6 +45,7 @@ public class ScreenTests : SceneTest
         ui.PushTransition(S.InGameUI);
         Assert.Equal(1, ui.StackCount());
         Run(0.72f);
+        ui.PopStack();
         ui.LockTransitions = true;
         ui.PushTransition(S.MenuMain); ui.ShowScreen(S.EndGame); ui.ClearStack();
         Assert.Equal((1, S.InGameUI), (ui.StackCount(), ui.CurrentScreen));
