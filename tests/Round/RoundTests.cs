@@ -185,7 +185,8 @@ public class RoundTests : SceneTest
         Assert.Equal(4, M.AllMonsters.Count);
         Assert.Equal(four.Skip(2), M.AllMonsters.Take(2).Select(m => m.transform.position).OrderBy(p => p.x));
         pts.Clear();
-        Assert.True(System.Threading.Tasks.Task.Run(KillAll).Wait(5000));
+        var kill = new System.Threading.Thread(KillAll) { IsBackground = true }; kill.Start();
+        Assert.True(kill.Join(5000));
     }
 
     [Fact]
