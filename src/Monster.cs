@@ -177,8 +177,8 @@ public class Monster : CombatEntity
         // Stop tweens before base.Die so none keep running on this transform.
         DOTween.Kill(transform);
 
-        // Only kills by team 0 add score.
-        if (killer != null && killer.Team == 0)
+        // Only kills by the player team add score.
+        if (killer != null && killer.Team == CombatTeam.Player)
         {
             MonsterManager.Instance.Score += Score;
         }
