@@ -64,17 +64,15 @@ public class MonsterManager : Singleton<MonsterManager>
         // reached, or there is no spawn point or monster prefab.
         while (Budget > 0 && AllMonsters.Count < MaxMonsters)
         {
-            var originalValidSpawns = GameManager.Instance.ValidSpawnPositions.Where((pos) => { return IsValidSpawn(pos); });
+            var validSpawns = GameManager.Instance.ValidSpawnPositions.Where((pos) => { return IsValidSpawn(pos); });
 
             // With no free point, all positions are allowed, so a monster may appear on top of
             // something.
-            if (originalValidSpawns.Count() == 0)
+            if (validSpawns.Count() == 0)
             {
                 Debug.LogWarning("No valid spawn positions");
-                originalValidSpawns = GameManager.Instance.ValidSpawnPositions;
+                validSpawns = GameManager.Instance.ValidSpawnPositions;
             }
-
-            var validSpawns = originalValidSpawns;
 
             if (validSpawns.Count() > 0 && MonsterPrefabs.Count > 0)
             {
