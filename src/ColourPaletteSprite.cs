@@ -52,7 +52,7 @@ public class ColourPaletteSprite : MonoBehaviour
     {
         // Seeding from the hue makes the offsets and the swap deterministic, so the same H always
         // rebuilds the same palette.
-        System.Random random = new System.Random((int) (H * 2147483647));
+        System.Random random = new System.Random((int) (H * int.MaxValue));
         float SecondaryOffset = (float) random.Range(0.1, 0.3);
         float AlphaOffset = (float) random.Range(0.02, 0.04);
         float OceanH = 0.67f;
