@@ -65,36 +65,36 @@ public class GameManager : Singleton<GameManager>
 
         Vector3 center = screenBL + (screenTR - screenBL) / 2f;
 
-        Vector3 location = new Vector3(screenBL.x, center.y);
-        GameObject border = Instantiate(BorderPrefab, transform);
+        Vector3 leftEdge = new Vector3(screenBL.x, center.y);
+        GameObject leftBorder = Instantiate(BorderPrefab, transform);
         // Each wall is 20 units thick and pushed out by half that, so its inner face sits exactly
         // on the screen edge.
-        border.transform.position = location + Vector3.left * 10f;
-        border.transform.localScale = new Vector3(20f, height);
-        border.SetActive(true);
+        leftBorder.transform.position = leftEdge + Vector3.left * 10f;
+        leftBorder.transform.localScale = new Vector3(20f, height);
+        leftBorder.SetActive(true);
 
-        Vector3 location1 = new Vector3(screenTR.x, center.y);
-        GameObject border1 = Instantiate(BorderPrefab, transform);
-        border1.transform.position = location1 + Vector3.right * 10f;
-        border1.transform.localScale = new Vector3(20f, height);
-        border1.SetActive(true);
+        Vector3 rightEdge = new Vector3(screenTR.x, center.y);
+        GameObject rightBorder = Instantiate(BorderPrefab, transform);
+        rightBorder.transform.position = rightEdge + Vector3.right * 10f;
+        rightBorder.transform.localScale = new Vector3(20f, height);
+        rightBorder.SetActive(true);
 
-        Vector3 location2 = new Vector3(center.x, screenTR.y);
-        GameObject border2 = Instantiate(BorderPrefab, transform);
-        border2.transform.position = location2 + Vector3.up * 10f;
-        border2.transform.localScale = new Vector3(width, 20f);
-        border2.SetActive(true);
+        Vector3 topEdge = new Vector3(center.x, screenTR.y);
+        GameObject topBorder = Instantiate(BorderPrefab, transform);
+        topBorder.transform.position = topEdge + Vector3.up * 10f;
+        topBorder.transform.localScale = new Vector3(width, 20f);
+        topBorder.SetActive(true);
 
-        Vector3 location3 = new Vector3(center.x, screenBL.y);
-        GameObject border3 = Instantiate(BorderPrefab, transform);
-        border3.transform.position = location3 + Vector3.down * 10f;
-        border3.transform.localScale = new Vector3(width, 20f);
-        border3.SetActive(true);
+        Vector3 bottomEdge = new Vector3(center.x, screenBL.y);
+        GameObject bottomBorder = Instantiate(BorderPrefab, transform);
+        bottomBorder.transform.position = bottomEdge + Vector3.down * 10f;
+        bottomBorder.transform.localScale = new Vector3(width, 20f);
+        bottomBorder.SetActive(true);
 
-        Walls.Add(border);
-        Walls.Add(border1);
-        Walls.Add(border2);
-        Walls.Add(border3);
+        Walls.Add(leftBorder);
+        Walls.Add(rightBorder);
+        Walls.Add(topBorder);
+        Walls.Add(bottomBorder);
 
         // Spawn points form an evenly spaced grid that keeps off the edges. With SpawnGridSize 4
         // the fractions are 1/5, 2/5, 3/5 and 4/5 of width and height, giving 16 points.
@@ -102,12 +102,11 @@ public class GameManager : Singleton<GameManager>
         {
             for (int y = 0; y < SpawnGridSize; y++)
             {
-                Vector3 BL = screenBL;
-                Vector3 TR = screenTR - screenBL;
-                TR.x *= (x + 1f) / (SpawnGridSize + 1f);
-                TR.y *= (y + 1f) / (SpawnGridSize + 1f);
+                Vector3 offset = screenTR - screenBL;
+                offset.x *= (x + 1f) / (SpawnGridSize + 1f);
+                offset.y *= (y + 1f) / (SpawnGridSize + 1f);
 
-                ValidSpawnPositions.Add(BL + TR);
+                ValidSpawnPositions.Add(screenBL + offset);
             }
         }
     }
