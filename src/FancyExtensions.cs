@@ -140,24 +140,24 @@ public static class FancyExtensions
     {
         if (diagonals)
         {
-            var bob2 = new List<Vector3Int>();
-            bob2.Add(vec + Vector3Int.up);
-            bob2.Add(vec + Vector3Int.down);
-            bob2.Add(vec + Vector3Int.left);
-            bob2.Add(vec + Vector3Int.right);
-            bob2.Add(vec + Vector3Int.up + Vector3Int.left);
-            bob2.Add(vec + Vector3Int.up + Vector3Int.right);
-            bob2.Add(vec + Vector3Int.down + Vector3Int.left);
-            bob2.Add(vec + Vector3Int.down + Vector3Int.right);
-            return bob2;
+            var withDiagonals = new List<Vector3Int>();
+            withDiagonals.Add(vec + Vector3Int.up);
+            withDiagonals.Add(vec + Vector3Int.down);
+            withDiagonals.Add(vec + Vector3Int.left);
+            withDiagonals.Add(vec + Vector3Int.right);
+            withDiagonals.Add(vec + Vector3Int.up + Vector3Int.left);
+            withDiagonals.Add(vec + Vector3Int.up + Vector3Int.right);
+            withDiagonals.Add(vec + Vector3Int.down + Vector3Int.left);
+            withDiagonals.Add(vec + Vector3Int.down + Vector3Int.right);
+            return withDiagonals;
         }
 
-        var bob = new List<Vector3Int>();
-        bob.Add(vec + Vector3Int.up);
-        bob.Add(vec + Vector3Int.down);
-        bob.Add(vec + Vector3Int.left);
-        bob.Add(vec + Vector3Int.right);
-        return bob;
+        var neighbours = new List<Vector3Int>();
+        neighbours.Add(vec + Vector3Int.up);
+        neighbours.Add(vec + Vector3Int.down);
+        neighbours.Add(vec + Vector3Int.left);
+        neighbours.Add(vec + Vector3Int.right);
+        return neighbours;
     }
 
     public static Vector3 v3(this Vector2 vector)
